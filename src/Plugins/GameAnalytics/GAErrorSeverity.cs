@@ -1,0 +1,11 @@
+namespace GameAnalyticsSDK
+{
+    public enum GAErrorSeverity
+    {
+        Debug = 1,
+        Info = 2,
+        Warning = 3,
+        Error = 4,
+        Critical = 5,
+    }
+}

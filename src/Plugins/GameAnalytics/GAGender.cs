@@ -1,0 +1,8 @@
+namespace GameAnalyticsSDK
+{
+    public enum GAGender
+    {
+        Male = 1,
+        Female = 2,
+    }
+}

@@ -1,0 +1,9 @@
+namespace GameAnalyticsSDK
+{
+    public enum GAProgressionStatus
+    {
+        Start = 1,
+        Complete = 2,
+        Fail = 3,
+    }
+}

@@ -1,0 +1,8 @@
+namespace GameAnalyticsSDK
+{
+    public enum GAResourceFlowType
+    {
+        Source = 1,
+        Sink = 2,
+    }
+}

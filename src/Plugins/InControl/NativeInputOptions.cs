@@ -1,0 +1,9 @@
+namespace InControl
+{
+    public struct NativeInputOptions
+    {
+        public ushort updateRate;
+        public bool enableXInput;
+        public bool preventSleep;
+    }
+}

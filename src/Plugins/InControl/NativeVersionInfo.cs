@@ -1,0 +1,10 @@
+namespace InControl
+{
+    public struct NativeVersionInfo
+    {
+        public uint major;
+        public uint minor;
+        public uint patch;
+        public uint build;
+    }
+}

@@ -1,0 +1,8 @@
+namespace InControl
+{
+    public enum TouchUnitType
+    {
+        Percent = 0,
+        Pixels = 1,
+    }
+}

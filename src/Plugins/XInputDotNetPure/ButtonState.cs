@@ -1,0 +1,8 @@
+namespace XInputDotNetPure
+{
+    public enum ButtonState
+    {
+        Pressed = 0,
+        Released = 1,
+    }
+}

@@ -1,0 +1,5 @@
+public enum ApplyForceState
+{
+    NoForce = 0,
+    Force = 1,
+}

@@ -1,0 +1,5 @@
+public enum BrokenDoorHandleState
+{
+    NotBroken = 0,
+    Broken = 1,
+}

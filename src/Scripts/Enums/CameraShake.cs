@@ -1,0 +1,5 @@
+public enum CameraShake
+{
+    Off = 0,
+    On = 1,
+}

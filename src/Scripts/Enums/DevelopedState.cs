@@ -1,0 +1,5 @@
+public enum DevelopedState
+{
+    Undeveloped = 0,
+    Developed = 1,
+}

@@ -1,0 +1,5 @@
+public enum DoorHandleSwingState
+{
+    Off = 0,
+    On = 1,
+}

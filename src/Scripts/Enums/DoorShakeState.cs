@@ -1,0 +1,5 @@
+public enum DoorShakeState
+{
+    NoShake = 0,
+    Shake = 1,
+}

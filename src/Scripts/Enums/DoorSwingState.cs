@@ -1,0 +1,5 @@
+public enum DoorSwingState
+{
+    NoSwing = 0,
+    Swing = 1,
+}

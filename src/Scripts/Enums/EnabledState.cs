@@ -1,0 +1,5 @@
+public enum EnabledState
+{
+    Enabled = 0,
+    Disabled = 1,
+}

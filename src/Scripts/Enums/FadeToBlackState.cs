@@ -1,0 +1,5 @@
+public enum FadeToBlackState
+{
+    Off = 0,
+    On = 1,
+}

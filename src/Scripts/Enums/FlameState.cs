@@ -1,0 +1,5 @@
+public enum FlameState
+{
+    Active = 0,
+    Inactive = 1,
+}

@@ -1,0 +1,5 @@
+public enum InReachState
+{
+    NothingInRange = 0,
+    ObjectInRange = 1,
+}

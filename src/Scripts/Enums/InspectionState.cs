@@ -1,0 +1,5 @@
+public enum InspectionState
+{
+    NotInspecting = 0,
+    Inspecting = 1,
+}

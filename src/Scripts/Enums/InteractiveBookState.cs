@@ -1,0 +1,5 @@
+public enum InteractiveBookState
+{
+    Closed = 0,
+    Open = 1,
+}

@@ -1,0 +1,5 @@
+public enum InterruptCoroutine
+{
+    Yes = 0,
+    No = 1,
+}

@@ -1,0 +1,6 @@
+public enum LightFailState
+{
+    Active = 0,
+    Triggering = 1,
+    Disabled = 2,
+}

@@ -1,0 +1,5 @@
+public enum LightFlickerState
+{
+    Off = 0,
+    On = 1,
+}

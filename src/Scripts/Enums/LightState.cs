@@ -1,0 +1,5 @@
+public enum LightState
+{
+    Off = 0,
+    On = 1,
+}

@@ -1,0 +1,5 @@
+public enum LightSwitchState
+{
+    LightOff = 0,
+    LightOn = 1,
+}

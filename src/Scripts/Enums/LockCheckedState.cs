@@ -1,0 +1,5 @@
+public enum LockCheckedState
+{
+    NotChecked = 0,
+    Checked = 1,
+}

@@ -1,0 +1,5 @@
+public enum LockedState
+{
+    Locked = 0,
+    Unlocked = 1,
+}

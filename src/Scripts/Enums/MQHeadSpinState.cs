@@ -1,0 +1,5 @@
+public enum MQHeadSpinState
+{
+    Default = 0,
+    WatchingPlayer = 1,
+}

@@ -1,0 +1,7 @@
+public enum MQLucyState
+{
+    Inactive = 0,
+    Standing = 1,
+    Watching = 2,
+    Lunging = 3,
+}

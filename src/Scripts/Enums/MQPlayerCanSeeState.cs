@@ -1,0 +1,5 @@
+public enum MQPlayerCanSeeState
+{
+    CanSee = 0,
+    Blind = 1,
+}

@@ -1,0 +1,5 @@
+public enum MQStateColliderState
+{
+    NotInside = 0,
+    Inside = 1,
+}

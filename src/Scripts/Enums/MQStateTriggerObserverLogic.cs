@@ -1,0 +1,5 @@
+public enum MQStateTriggerObserverLogic
+{
+    TriggerWhenAnyMatch = 0,
+    TriggerWhenAllMatch = 1,
+}

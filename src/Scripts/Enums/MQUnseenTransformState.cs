@@ -1,0 +1,5 @@
+public enum MQUnseenTransformState
+{
+    Inactive = 0,
+    Pending = 1,
+}

@@ -1,0 +1,5 @@
+public enum OpenClosedState
+{
+    Closed = 0,
+    Open = 1,
+}

@@ -1,0 +1,5 @@
+public enum PlaySoundState
+{
+    DontPlay = 0,
+    Play = 1,
+}

@@ -1,0 +1,7 @@
+public enum PlaybackSpeed
+{
+    Zero = -1,
+    ThirtyThree = 0,
+    FortyFive = 1,
+    SeventyEight = 2,
+}

@@ -1,0 +1,5 @@
+public enum PlayerPoseState
+{
+    NotPosing = 0,
+    Posing = 1,
+}

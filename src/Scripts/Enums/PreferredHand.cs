@@ -1,0 +1,6 @@
+public enum PreferredHand
+{
+    Either = 0,
+    Left = 1,
+    Right = 2,
+}

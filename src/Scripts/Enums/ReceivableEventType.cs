@@ -1,0 +1,6 @@
+public enum ReceivableEventType
+{
+    receivedObject = 0,
+    objectRemoved = 1,
+    objectLimitReached = 2,
+}

@@ -1,0 +1,6 @@
+public enum RecordPlayerMasterState
+{
+    RecordOff = 0,
+    RecordOn = 1,
+    RecordStutter = 2,
+}

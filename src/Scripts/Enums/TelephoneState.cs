@@ -1,0 +1,6 @@
+public enum TelephoneState
+{
+    Inactive = 0,
+    Ringing = 1,
+    PickedUp = 2,
+}

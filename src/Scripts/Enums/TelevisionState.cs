@@ -1,0 +1,5 @@
+public enum TelevisionState
+{
+    Off = 0,
+    On = 1,
+}

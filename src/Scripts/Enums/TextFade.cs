@@ -1,0 +1,6 @@
+public enum TextFade
+{
+    None = 0,
+    FadeIn = 1,
+    FadeOut = 2,
+}

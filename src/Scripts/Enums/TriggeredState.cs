@@ -1,0 +1,5 @@
+public enum TriggeredState
+{
+    NotTriggered = 0,
+    Triggered = 1,
+}

@@ -1,0 +1,5 @@
+public enum VisibilityState
+{
+    Visible = 0,
+    Invisible = 1,
+}

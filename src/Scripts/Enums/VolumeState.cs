@@ -1,0 +1,5 @@
+public enum VolumeState
+{
+    Off = 0,
+    On = 1,
+}

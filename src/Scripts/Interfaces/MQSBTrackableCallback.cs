@@ -1,0 +1,4 @@
+public interface MQSBTrackableCallback
+{
+    void TrackableFieldUpdated(string fieldName, object fieldValue);
+}

@@ -1,0 +1,9 @@
+public interface MQiDialogueListener
+{
+    void DialogueHasStarted();
+    void DialogueHasEnded();
+    void DialogueLineBeingShown(float fadeInSpeed);
+    void DialogueLineIsFullyVisible();
+    void DialogueLineBeingHidden(float fadeOutSpeed);
+    void DialogueLineNoLongerVisible();
+}
