@@ -79,6 +79,7 @@ public class MQHeartBeat : TTStateMachineBehaviour<MQHeartBeat.BeatFrequency>, M
             SetVolume(0);
             //attach
             FMODUnity.RuntimeManager.AttachInstanceToGameObject(_audioInstanceBeat, transform, null);
+            _audioInstanceBeat.start();
 
             if (_volumeLerp != null)
                 StopCoroutine(_volumeLerp);

@@ -11,11 +11,6 @@ using System.Runtime.InteropServices;
 ///////////////////////////////////////////////////////
 ///////////////////////////////////////////////////////
 
-public interface TTIObserver
-{
-	GameObject GetObserverOwnerGameObject();
-}
-
 #region TTEventManager
 
 // Event Class handles its own subscription model.

@@ -2,12 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 
-public enum MQUnseenVisibilityMode
-{
-    DefaultBounds = 0,
-    ThisAndAllChildBounds = 1,
-    Collider = 2
-}
 
 
 // This class is not usable with State with ambigus id

@@ -1,0 +1,4 @@
+// Imported by MQSBFrameController (using MQSBStoryIDExtensions;); nothing from it is used
+namespace MQSBStoryIDExtensions
+{
+}

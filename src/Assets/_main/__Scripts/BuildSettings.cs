@@ -1,0 +1,8 @@
+namespace BuildTools
+{
+	[System.Serializable]
+	public class BuildSettings
+	{
+		public string versionNumber;
+	}
+}

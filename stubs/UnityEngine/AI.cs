@@ -1,0 +1,2 @@
+// Stand-in for the UnityEngine.AI namespace (navigation): src only imports it.
+namespace UnityEngine.AI { }

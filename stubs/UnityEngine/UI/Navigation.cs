@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine.UI.Navigation: how a Selectable finds its neighbour in each direction.
+using System;
+
+namespace UnityEngine.UI
+{
+	public struct Navigation
+	{
+		[Flags]
+		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+
+		public Mode mode { get; set; }
+		public Selectable selectOnUp { get; set; }
+		public Selectable selectOnDown { get; set; }
+		public Selectable selectOnLeft { get; set; }
+		public Selectable selectOnRight { get; set; }
+
+		public static Navigation defaultNavigation
+		{
+			get { Navigation n = new Navigation(); n.mode = Mode.Automatic; return n; }
+		}
+	}
+}
