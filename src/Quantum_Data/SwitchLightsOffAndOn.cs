@@ -93,7 +93,7 @@ public class MQLightManager : MonoBehaviour {
 		MQZone[] zones = _zoneManager.GetAllZoneComponents();
 		MQZone[] activeZones = new MQZone[0]; //deactivate all zones if the intro is happening
 
-		if (_currentZone != MQZoneManager.Zone.None)
+		if (_currentZone != MQZoneManager.Zone.Unknown)
 		{
 			//get the current zone only
 			if (_toggleAdjacent)

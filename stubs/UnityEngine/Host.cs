@@ -163,6 +163,30 @@ namespace UnityEngine
 			return found;
 		}
 
+		// As Unity's serializer leaves them: a script's serialized strings, arrays, lists and serializable classes are never null.
+		internal static void InitSerializedFields(object target, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			{
+				if ((t.Namespace ?? "").StartsWith("UnityEngine")) break;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly || f.GetValue(target) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(target, "");
+					else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(ft);
+						InitSerializedFields(value, depth + 1);
+						f.SetValue(target, value);
+					}
+				}
+			}
+		}
+
 		internal static void Register(Component c) { _components.Add(c); }
 		internal static void Unregister(Component c)
 		{

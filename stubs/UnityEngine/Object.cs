@@ -126,6 +126,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c._gameObject = this;
+			Host.InitSerializedFields(c, 0);
 			_components.Add(c);
 			Host.Register(c);
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))

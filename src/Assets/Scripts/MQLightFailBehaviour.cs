@@ -88,7 +88,7 @@ public class MQLightFailBehaviour : TTStateMachineBehaviour<LightFailState>
 
   public void Triggering_EnterState()
   {
-    if (lastState != LightFailState.Spare)
+    if (lastActiveState != LightFailState.Spare)
     {
       for (int idx = 0; idx < _lights.Length; ++idx)
       {

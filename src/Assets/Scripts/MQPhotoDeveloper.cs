@@ -52,7 +52,7 @@ public class MQPhotoDeveloper : TTStateMachineBehaviour<DevelopedState>
 
   public void PlacedInTray(ReceivableEventType eventType, MQReceivableBehaviour behaviour)
   {
-    if (eventType == ReceivableEventType.EnterRevceivingState)
+    if (eventType == ReceivableEventType.receivedObject)
     {
       CleanPhoto();
     }

@@ -37,7 +37,7 @@ public class MQPhotoProjectorBehaviour : MonoBehaviour
   {
     switch (action)
     {
-      case ReceivableEventType.EnterRevceivingState:
+      case ReceivableEventType.receivedObject:
         {
           MQFilm film = behaviour.gameObject.GetComponentInChildren<MQFilm>();
           if (film)

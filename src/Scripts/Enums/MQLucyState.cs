@@ -4,4 +4,5 @@ public enum MQLucyState
     Standing = 1,
     Watching = 2,
     Lunging = 3,
+    Gone = 4,
 }

@@ -2,4 +2,5 @@ public enum OpenClosedState
 {
     Closed = 0,
     Open = 1,
+    Locked = 2,
 }

@@ -6,4 +6,5 @@ public enum PickUpState
     Held = 2,
     Dropped = 3,
     Kept = 4,
+    Launched = 5,
 }

@@ -7,21 +7,6 @@ using TT;
  * around slowly a few inches below the camera.
  */
 
-public enum PocketObjectState
-{
-    Inactive,
-    Placed,
-    Held,
-    Disabled,
-}
-
-public enum PreferredHand
-{
-    Left,
-    Right,
-    None,
-}
-
 [TTStateMachineLiveEditorAttribute(false)]
 public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
 {
@@ -125,7 +110,7 @@ public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
     {
         MQZoneManager.Zone currentZone = MQZoneManager.instance.currentZone;
 
-        if(currentZone != MQZoneManager.Zone.Invalid)
+        if(currentZone != MQZoneManager.Zone.Unknown)
         {
             _instance.OnZoneChange(currentZone);
         }

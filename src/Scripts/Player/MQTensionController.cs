@@ -73,7 +73,7 @@ public class MQTensionController : MonoBehaviour
     {
         //check if the tenion is meant to play on a whole floor instead
         //if floor
-        if (_zoneFloor != MQZoneManager.ZoneFloor.Zero)
+        if (_zoneFloor != MQZoneManager.ZoneFloor.Unknown)
         {
             if (_zoneManager.currentFloor == _zoneFloor)
                 StartAudio();

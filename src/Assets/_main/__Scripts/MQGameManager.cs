@@ -350,7 +350,7 @@ public class MQGameManager : MonoBehaviour
 				MQStoryScene storySceneInfo = _selectedStoryScene.gameObject.GetComponent<MQStoryScene> ();
 				if (storySceneInfo != null)
 				{
-					if (storySceneInfo._playerSpawn != MQZoneManager.Zone.None)
+					if (storySceneInfo._playerSpawn != MQZoneManager.Zone.Unknown)
 					{
 						OnZoneSelected (storySceneInfo._playerSpawn);
 					}

@@ -97,7 +97,7 @@ public class MQZone : TTStateMachineBehaviour<MQZoneManager.TimePeriod> {
 	}
 	
 	public void FlickLightSwitches(bool enable) {
-		LightSwitchState state = enable ? LightSwitchState.On : LightSwitchState.Off;
+		LightSwitchState state = enable ? LightSwitchState.LightOn : LightSwitchState.LightOff;
 		for(int i = 0; i < _lightSwitches.Length; ++i) {
 			_lightSwitches[i].activeState = state;
 		}

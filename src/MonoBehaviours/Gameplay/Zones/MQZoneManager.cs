@@ -50,6 +50,11 @@ public class MQZoneManager : MonoBehaviour {
 		Fourth
 	}
 	
+	public enum DoorSize {
+		Small,
+		Large
+	}
+
 	public enum ZoneLoadMode {
 		Disabled,
 		LoadUnload,

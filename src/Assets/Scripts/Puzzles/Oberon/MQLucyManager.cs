@@ -597,7 +597,7 @@ public class MQLucyManager : TTStateMachineBehaviour<MQLucyState>
 	private void SeenByLucy(MQHeadSpinState state)
 	{
 		if(activeState == MQLucyState.Inactive || 
-			_playerFaint.activeState != PlayerFaintState.Awake) { return; }
+			_playerFaint.activeState != PlayerFaintState.Conscious) { return; }
 
 		_isLookingAtPlayer = state == MQHeadSpinState.WatchingPlayer && gameObject.activeSelf && isActiveAndEnabled;
 
@@ -607,7 +607,7 @@ public class MQLucyManager : TTStateMachineBehaviour<MQLucyState>
 
 			//Tells the lunge behaviour to start following the player.
 			if(_lunge.enabled 
-				&& _playerFaint.activeState == PlayerFaintState.Awake)
+				&& _playerFaint.activeState == PlayerFaintState.Conscious)
 			{
 				_lunge.TurnToFacePlayer();
 			}
@@ -639,7 +639,7 @@ public class MQLucyManager : TTStateMachineBehaviour<MQLucyState>
 
 	public void animationHasEnded()
 	{
-		if(_lunge.enabled && _playerFaint.activeState == PlayerFaintState.Awake)
+		if(_lunge.enabled && _playerFaint.activeState == PlayerFaintState.Conscious)
 		{
 			_lunge.DisableAnimator();
 		}

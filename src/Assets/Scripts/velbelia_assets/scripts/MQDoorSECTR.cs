@@ -30,7 +30,7 @@ public class MQDoorSECTR : MonoBehaviour {
         }
 
         // No zones assigned. Bad
-        if (_zoneFront == MQZoneManager.Zone.INVALID || _zoneBack == MQZoneManager.Zone.INVALID)
+        if (_zoneFront == MQZoneManager.Zone.Unknown || _zoneBack == MQZoneManager.Zone.Unknown)
         {
             Debug.LogError("MQDoorSECTR has no front or back zone selected for object " + name + ". Disabling scripts.");
 

@@ -26,7 +26,7 @@ public class MQStateInteractiveBook : MQUnseenStateBehaviour<InteractiveBookStat
 		{
 			this.activeState = InteractiveBookState.Open;
 		}
-		else if (state == InspectionState.Idle)
+		else if (state == InspectionState.NotInspecting)
 		{
 			this.activeState = InteractiveBookState.Closed;
 		}

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using TTSDK;
 
 
-[TTKeepEnabledWhenInvisibleAttribute()]
+[TTKeepEnabledWhenInvisible()]
 [RequireComponent(typeof(MQHoverableBehaviour))]
 [RequireComponent(typeof(MQStateLocked))]
 [RequireComponent(typeof(MQTransformActionRotate))]
@@ -83,7 +83,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 		_audioInstance=RuntimeManager.CreateInstance(_audioEvent);
 		_audioInstance.getParameter("State", out _audioParamState);
 		_audioInstance.getParameter("Type", out _audioParamSpeed);
-		ATTRIBUTES_3D attributes = RuntimeUtils.To3DAttributes(this.gameObject);
+		FMOD.ATTRIBUTES_3D attributes = RuntimeUtils.To3DAttributes(this.gameObject);
         _audioInstance.set3DAttributes(attributes);
 
 	}

@@ -62,7 +62,7 @@ public class MQStateDoorHandleSwing : TTStateMachineBehaviour<DoorHandleSwingSta
 		}
 
 		// Don't start swinging if the player is close to a zone
-		if(_delaySwingIfPlayerClose && MQDoorZoneManager.instance.currentZone != MQDoorZoneManager.Zone.None && !_inProgress ) {
+		if(_delaySwingIfPlayerClose && MQDoorZoneManager.instance.currentZone != MQDoorZoneManager.DoorZone.None && !_inProgress ) {
 			return;
 		}
 		

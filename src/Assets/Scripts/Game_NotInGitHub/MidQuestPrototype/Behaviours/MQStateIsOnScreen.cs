@@ -14,7 +14,7 @@ public class MQStateIsOnScreen : MQUnseenStateBehaviour<OnScreenState>
 	// Run isVisible test, toggling State.
 	void All_Update()
 	{
-		if(activeState == OnScreenState.NonTriggered)
+		if(activeState == OnScreenState.StateOff)
 		{
 			return;
 		}
@@ -39,7 +39,7 @@ public class MQStateIsOnScreen : MQUnseenStateBehaviour<OnScreenState>
 		if(_isOnScreen != isVisible)
 		{
 			_isOnScreen = isVisible;
-			activeState = isVisible ? OnScreenState.OnScreen : OnScreenState.OffScreen;
+			activeState = isVisible ? OnScreenState.IsOnScreen : OnScreenState.IsOffScreen;
 		}
 	}
 }

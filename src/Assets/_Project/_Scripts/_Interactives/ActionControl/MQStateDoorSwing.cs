@@ -54,7 +54,7 @@ public class MQStateDoorSwing : TTStateMachineBehaviour<DoorSwingState>
             return;
         }
 
-        if ( MQDoorZoneManager.instance.currentZone != DoorZoneType.None && _inProgress == false )
+        if ( MQDoorZoneManager.instance.currentZone != MQDoorZoneManager.DoorZone.None && _inProgress == false )
 		{
             return;
         }

@@ -34,7 +34,7 @@ public class MQStateOpenClosed : MQUnseenStateBehaviour<OpenClosedState>
 			_hover.UpdateHoverText( text );
 		}
 
-		if ( _objectType == OpenClosedStateType.None ) return;
+		if ( _objectType == OpenClosedStateType.Nothing ) return;
 
 		_audioInstance = FMODUnity.RuntimeManager.CreateInstance( _audioEvent );
 		
