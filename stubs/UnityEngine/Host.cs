@@ -10,7 +10,7 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		static List<Component> _components = new List<Component>();
+		static List<Component> m_Components = new List<Component>();
 		static List<MonoBehaviour> _pendingStart = new List<MonoBehaviour>();
 		static List<Behaviour> _deferred;
 		static List<Coroutine> _coroutines = new List<Coroutine>();
@@ -44,9 +44,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (Component c in _components) c._destroyed = true;
+			foreach (Component c in m_Components) c.m_Destroyed = true;
 			foreach (SceneData s in _scenes) foreach (GameObject g in s.roots) MarkDestroyed(g.transform);
-			_components = new List<Component>();
+			m_Components = new List<Component>();
 			_pendingStart = new List<MonoBehaviour>();
 			_deferred = null;
 			_coroutines = new List<Coroutine>();
@@ -72,8 +72,8 @@ namespace UnityEngine
 
 		static void MarkDestroyed(Transform t)
 		{
-			t._gameObject._destroyed = true;
-			foreach (Transform c in t._children) MarkDestroyed(c);
+			t.m_GameObject.m_Destroyed = true;
+			foreach (Transform c in t.m_Children) MarkDestroyed(c);
 		}
 
 		public static void AddScene(string name, Action build) { _buildScenes.Add(new KeyValuePair<string, Action>(name, build)); }
@@ -92,7 +92,7 @@ namespace UnityEngine
 					_deferred = null;
 					foreach (Behaviour b in deferred)
 					{
-						if (!b._destroyed && b._gameObject.activeInHierarchy) AwakeAndEnable(b);
+						if (!b.m_Destroyed && b.m_GameObject.activeInHierarchy) AwakeAndEnable(b);
 					}
 				}
 			}
@@ -130,11 +130,11 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		public static IEnumerable<T> All<T>() where T : Component { return _components.OfType<T>().Where(c => !c._destroyed).ToArray(); }
+		public static IEnumerable<T> All<T>() where T : Component { return m_Components.OfType<T>().Where(c => !c.m_Destroyed).ToArray(); }
 
 		public static bool Send(Component c, string method, params object[] args)
 		{
-			if (c == null || c._destroyed) return false;
+			if (c == null || c.m_Destroyed) return false;
 			MethodInfo m = FindMethod(c.GetType(), method, args.Length);
 			if (m == null) return false;
 			try
@@ -187,10 +187,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Register(Component c) { _components.Add(c); }
+		internal static void Register(Component c) { m_Components.Add(c); }
 		internal static void Unregister(Component c)
 		{
-			_components.Remove(c);
+			m_Components.Remove(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
@@ -208,8 +208,8 @@ namespace UnityEngine
 		}
 		static void Collect(Transform t, List<GameObject> all)
 		{
-			all.Add(t._gameObject);
-			foreach (Transform c in t._children) Collect(c, all);
+			all.Add(t.m_GameObject);
+			foreach (Transform c in t.m_Children) Collect(c, all);
 		}
 
 		internal static SceneData NewScene(string name, string path, int buildIndex)
@@ -221,14 +221,14 @@ namespace UnityEngine
 
 		internal static void AddRoot(GameObject g)
 		{
-			if (g._scene.data == null) g._scene = new Scene(_buildingScene ?? _activeScene);
-			if (!g._scene.data.roots.Contains(g)) g._scene.data.roots.Add(g);
+			if (g.m_Scene.data == null) g.m_Scene = new Scene(_buildingScene ?? _activeScene);
+			if (!g.m_Scene.data.roots.Contains(g)) g.m_Scene.data.roots.Add(g);
 		}
-		internal static void RemoveRoot(GameObject g) { if (g._scene.data != null) g._scene.data.roots.Remove(g); }
-		internal static int RootIndex(GameObject g) { return g._scene.data.roots.IndexOf(g); }
+		internal static void RemoveRoot(GameObject g) { if (g.m_Scene.data != null) g.m_Scene.data.roots.Remove(g); }
+		internal static int RootIndex(GameObject g) { return g.m_Scene.data.roots.IndexOf(g); }
 		internal static void SetRootIndex(GameObject g, int index)
 		{
-			List<GameObject> roots = g._scene.data.roots;
+			List<GameObject> roots = g.m_Scene.data.roots;
 			roots.Remove(g);
 			roots.Insert(Mathf.Clamp(index, 0, roots.Count), g);
 		}
@@ -240,7 +240,7 @@ namespace UnityEngine
 			g = g.transform.root.gameObject;
 			if (_dontDestroyScene == null) _dontDestroyScene = NewScene("DontDestroyOnLoad", "", -1);
 			RemoveRoot(g);
-			g._scene = new Scene(_dontDestroyScene);
+			g.m_Scene = new Scene(_dontDestroyScene);
 			AddRoot(g);
 		}
 
@@ -252,30 +252,30 @@ namespace UnityEngine
 			if (b == null) return;
 			if (b is MonoBehaviour) _pendingStart.Add((MonoBehaviour)b);
 			if (_deferred != null) _deferred.Add(b);
-			else if (b._gameObject.activeInHierarchy) AwakeAndEnable(b);
+			else if (b.m_GameObject.activeInHierarchy) AwakeAndEnable(b);
 		}
 
 		static void AwakeAndEnable(Behaviour b)
 		{
-			if (!b._awoken)
+			if (!b.m_Awoken)
 			{
-				b._awoken = true;
+				b.m_Awoken = true;
 				Send(b, "Awake");
 			}
-			if (b._enabled && !b._destroyed && b._gameObject.activeInHierarchy) SetEnabledState(b, true);
+			if (b.m_Enabled && !b.m_Destroyed && b.m_GameObject.activeInHierarchy) SetEnabledState(b, true);
 		}
 
 		internal static void SetEnabledState(Behaviour b, bool enabled)
 		{
-			if (b._enabledCalled == enabled) return;
-			b._enabledCalled = enabled;
+			if (b.m_EnabledCalled == enabled) return;
+			b.m_EnabledCalled = enabled;
 			Send(b, enabled ? "OnEnable" : "OnDisable");
 		}
 
 		internal static void HierarchyActiveChanged(Transform t, bool active)
 		{
-			if (t != t._gameObject.transform || (t._gameObject._activeSelf == false && active)) return;
-			foreach (Component c in t._gameObject.Live().ToArray())
+			if (t != t.m_GameObject.transform || (t.m_GameObject.m_ActiveSelf == false && active)) return;
+			foreach (Component c in t.m_GameObject.Live().ToArray())
 			{
 				Behaviour b = c as Behaviour;
 				if (b == null) continue;
@@ -286,31 +286,31 @@ namespace UnityEngine
 				}
 				else
 				{
-					if (b._enabledCalled) SetEnabledState(b, false);
+					if (b.m_EnabledCalled) SetEnabledState(b, false);
 					if (b is MonoBehaviour) StopCoroutines((MonoBehaviour)b, co => true);
 				}
 			}
-			foreach (Transform child in t._children.ToArray())
+			foreach (Transform child in t.m_Children.ToArray())
 			{
-				if (child._gameObject._activeSelf) HierarchyActiveChanged(child, active);
+				if (child.m_GameObject.m_ActiveSelf) HierarchyActiveChanged(child, active);
 			}
 		}
 
 		static IEnumerable<MonoBehaviour> Running()
 		{
-			return _components.OfType<MonoBehaviour>().Where(b => b._started).ToArray().Where(b => b.isActiveAndEnabled);
+			return m_Components.OfType<MonoBehaviour>().Where(b => b.m_Started).ToArray().Where(b => b.isActiveAndEnabled);
 		}
 
 		static void RunStarts()
 		{
 			for (int guard = 0; guard < 100; ++guard)
 			{
-				MonoBehaviour[] ready = _pendingStart.Where(b => b._awoken && b.isActiveAndEnabled).ToArray();
+				MonoBehaviour[] ready = _pendingStart.Where(b => b.m_Awoken && b.isActiveAndEnabled).ToArray();
 				if (ready.Length == 0) return;
 				foreach (MonoBehaviour b in ready)
 				{
-					if (b._started || !b.isActiveAndEnabled) continue;
-					b._started = true;
+					if (b.m_Started || !b.isActiveAndEnabled) continue;
+					b.m_Started = true;
 					_pendingStart.Remove(b);
 					Send(b, "Start");
 				}
@@ -456,7 +456,7 @@ namespace UnityEngine
 			map[source.transform] = copy.transform;
 			copy.layer = source.layer;
 			copy.tag = source.tag;
-			copy._activeSelf = source._activeSelf;
+			copy.m_ActiveSelf = source.m_ActiveSelf;
 			copy.transform.localPosition = source.transform.localPosition;
 			copy.transform.localRotation = source.transform.localRotation;
 			copy.transform.localScale = source.transform.localScale;
@@ -464,11 +464,11 @@ namespace UnityEngine
 			{
 				Component cc = copy.AddComponent(c.GetType());
 				map[c] = cc;
-				if (c is Behaviour) ((Behaviour)cc)._enabled = ((Behaviour)c)._enabled;
+				if (c is Behaviour) ((Behaviour)cc).m_Enabled = ((Behaviour)c).m_Enabled;
 			}
-			foreach (Transform child in source.transform._children)
+			foreach (Transform child in source.transform.m_Children)
 			{
-				GameObject childCopy = CloneObject(child._gameObject, map);
+				GameObject childCopy = CloneObject(child.m_GameObject, map);
 				childCopy.transform.SetParent(copy.transform, false);
 			}
 			return copy;
@@ -549,7 +549,7 @@ namespace UnityEngine
 					s.isLoaded = false;
 					_scenes.Remove(s);
 				}
-				foreach (Coroutine co in _coroutines.ToArray()) if (co._owner._destroyed) Finish(co);
+				foreach (Coroutine co in _coroutines.ToArray()) if (co._owner.m_Destroyed) Finish(co);
 				_pendingLoads.Clear();
 				_destroyQueue.Clear();
 				Time.timeScale = 1f;

@@ -16,7 +16,7 @@ namespace UnityEngine
 		static int sNextId = 1;
 		readonly int _id = sNextId++;
 		string _name = "";
-		internal bool _destroyed;
+		internal bool m_Destroyed;
 
 		public string name { get { return NameOf(); } set { SetName(value); } }
 		internal virtual string NameOf() { return _name; }
@@ -24,10 +24,10 @@ namespace UnityEngine
 		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return _id; }
 		public override int GetHashCode() { return _id; }
-		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && _destroyed); }
+		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o._destroyed; }
+		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public static bool operator ==(Object a, Object b)
 		{
@@ -46,7 +46,7 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object o) { if (!IsNull(o)) o.DestroyNow(); }
 		public static void DontDestroyOnLoad(Object o) { Host.DontDestroy(o); }
 
-		internal virtual void DestroyNow() { _destroyed = true; }
+		internal virtual void DestroyNow() { m_Destroyed = true; }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null, null, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Host.Clone(original, parent, null, null); }
@@ -68,9 +68,9 @@ namespace UnityEngine
 
 	public sealed class GameObject : Object
 	{
-		internal readonly List<Component> _components = new List<Component>();
-		internal bool _activeSelf = true;
-		internal Scene _scene;
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal bool m_ActiveSelf = true;
+		internal Scene m_Scene;
 		int _layer;
 		string _tag = "Untagged";
 
@@ -81,8 +81,8 @@ namespace UnityEngine
 			this.name = name;
 			Type transformType = components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
 			Transform tr = (Transform)Activator.CreateInstance(transformType, true);
-			tr._gameObject = this;
-			_components.Add(tr);
+			tr.m_GameObject = this;
+			m_Components.Add(tr);
 			Host.Register(tr);
 			Host.AddRoot(this);
 			foreach (Type t in components)
@@ -91,30 +91,30 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform transform { get { return (Transform)_components[0]; } }
+		public Transform transform { get { return (Transform)m_Components[0]; } }
 		public GameObject gameObject { get { return this; } }
 		public int layer { get { return _layer; } set { _layer = value; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
 		public bool isStatic { get; set; }
-		public Scene scene { get { return transform.root.gameObject._scene; } }
-		public bool activeSelf { get { return _activeSelf; } }
+		public Scene scene { get { return transform.root.gameObject.m_Scene; } }
+		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
 		{
 			get
 			{
-				for (Transform t = transform; t != null; t = t._parent)
+				for (Transform t = transform; t != null; t = t.m_Parent)
 				{
-					if (!t._gameObject._activeSelf) return false;
+					if (!t.m_GameObject.m_ActiveSelf) return false;
 				}
-				return !_destroyed;
+				return !m_Destroyed;
 			}
 		}
 
 		public void SetActive(bool value)
 		{
-			if (_activeSelf == value) return;
+			if (m_ActiveSelf == value) return;
 			bool wasActive = activeInHierarchy;
-			_activeSelf = value;
+			m_ActiveSelf = value;
 			bool isActive = activeInHierarchy;
 			if (wasActive != isActive) Host.HierarchyActiveChanged(transform, isActive);
 		}
@@ -125,9 +125,9 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
-			c._gameObject = this;
+			c.m_GameObject = this;
 			Host.InitSerializedFields(c, 0);
-			_components.Add(c);
+			m_Components.Add(c);
 			Host.Register(c);
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
@@ -140,7 +140,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal IEnumerable<Component> Live() { return _components.Where(c => !c._destroyed); }
+		internal IEnumerable<Component> Live() { return m_Components.Where(c => !c.m_Destroyed); }
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return Live().FirstOrDefault(c => type.IsInstanceOfType(c)); }
@@ -159,18 +159,18 @@ namespace UnityEngine
 		}
 		static void CollectChildren<T>(Transform t, bool includeInactive, List<T> found)
 		{
-			if (!includeInactive && !t._gameObject._activeSelf) return;
-			found.AddRange(t._gameObject.Live().OfType<T>());
-			foreach (Transform child in t._children.ToArray()) CollectChildren(child, includeInactive, found);
+			if (!includeInactive && !t.m_GameObject.m_ActiveSelf) return;
+			found.AddRange(t.m_GameObject.Live().OfType<T>());
+			foreach (Transform child in t.m_Children.ToArray()) CollectChildren(child, includeInactive, found);
 		}
 		public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
 		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive)
 		{
 			List<T> found = new List<T>();
-			for (Transform t = transform; t != null; t = t._parent)
+			for (Transform t = transform; t != null; t = t.m_Parent)
 			{
-				if (includeInactive || t._gameObject.activeInHierarchy) found.AddRange(t._gameObject.Live().OfType<T>());
+				if (includeInactive || t.m_GameObject.activeInHierarchy) found.AddRange(t.m_GameObject.Live().OfType<T>());
 			}
 			return found.ToArray();
 		}
@@ -190,10 +190,10 @@ namespace UnityEngine
 				bool match = true;
 				for (int i = parts.Length - 2; i >= 0 && match; --i)
 				{
-					t = t._parent;
+					t = t.m_Parent;
 					match = t != null && t.name == parts[i];
 				}
-				if (match && (!fromRoot || t._parent == null)) return go;
+				if (match && (!fromRoot || t.m_Parent == null)) return go;
 			}
 			return null;
 		}
@@ -203,76 +203,76 @@ namespace UnityEngine
 
 		internal override void DestroyNow()
 		{
-			if (_destroyed) return;
-			foreach (Transform child in transform._children.ToArray()) child._gameObject.DestroyNow();
+			if (m_Destroyed) return;
+			foreach (Transform child in transform.m_Children.ToArray()) child.m_GameObject.DestroyNow();
 			if (activeInHierarchy) Host.HierarchyActiveChanged(transform, false);
-			foreach (Component c in _components.ToArray()) c.DestroyComponent(false);
+			foreach (Component c in m_Components.ToArray()) c.DestroyComponent(false);
 			transform.Detach();
 			Host.RemoveRoot(this);
-			_destroyed = true;
+			m_Destroyed = true;
 		}
 	}
 
 	public class Component : Object
 	{
-		internal GameObject _gameObject;
+		internal GameObject m_GameObject;
 
-		public GameObject gameObject { get { return _gameObject; } }
-		public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-		internal override string NameOf() { return _gameObject == null ? "" : _gameObject.name; }
-		internal override void SetName(string value) { if (_gameObject != null) _gameObject.name = value; }
+		public GameObject gameObject { get { return m_GameObject; } }
+		public Transform transform { get { return m_GameObject == null ? null : m_GameObject.transform; } }
+		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		internal override string NameOf() { return m_GameObject == null ? "" : m_GameObject.name; }
+		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; }
 
-		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
-		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
-		public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
-		public void SendMessage(string method) { _gameObject.SendMessage(method); }
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+		public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(); }
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
+		public void SendMessage(string method) { m_GameObject.SendMessage(method); }
 
 		internal override void DestroyNow()
 		{
-			if (this is Transform) { _gameObject.DestroyNow(); return; }
+			if (this is Transform) { m_GameObject.DestroyNow(); return; }
 			DestroyComponent(true);
 		}
 
 		internal void DestroyComponent(bool alone)
 		{
-			if (_destroyed) return;
+			if (m_Destroyed) return;
 			Behaviour b = this as Behaviour;
-			if (alone && b != null && b._enabled && _gameObject.activeInHierarchy && b._awoken) Host.SetEnabledState(b, false);
-			if (b != null && b._awoken) Host.Send(this, "OnDestroy");
-			_destroyed = true;
+			if (alone && b != null && b.m_Enabled && m_GameObject.activeInHierarchy && b.m_Awoken) Host.SetEnabledState(b, false);
+			if (b != null && b.m_Awoken) Host.Send(this, "OnDestroy");
+			m_Destroyed = true;
 			Host.Unregister(this);
 		}
 	}
 
 	public class Behaviour : Component
 	{
-		internal bool _enabled = true;
-		internal bool _awoken;
-		internal bool _enabledCalled;
-		internal bool _started;
+		internal bool m_Enabled = true;
+		internal bool m_Awoken;
+		internal bool m_EnabledCalled;
+		internal bool m_Started;
 
 		public bool enabled
 		{
-			get { return _enabled; }
+			get { return m_Enabled; }
 			set
 			{
-				if (_enabled == value) return;
-				_enabled = value;
-				if (_gameObject.activeInHierarchy && _awoken) Host.SetEnabledState(this, value);
+				if (m_Enabled == value) return;
+				m_Enabled = value;
+				if (m_GameObject.activeInHierarchy && m_Awoken) Host.SetEnabledState(this, value);
 			}
 		}
-		public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy && !_destroyed; } }
+		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy && !m_Destroyed; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -305,67 +305,67 @@ namespace UnityEngine
 
 	public class Transform : Component, IEnumerable
 	{
-		internal Transform _parent;
-		internal readonly List<Transform> _children = new List<Transform>();
-		Vector3 _localPosition = Vector3.zero;
-		Quaternion _localRotation = Quaternion.identity;
-		Vector3 _localScale = Vector3.one;
+		internal Transform m_Parent;
+		internal readonly List<Transform> m_Children = new List<Transform>();
+		Vector3 m_LocalPosition = Vector3.zero;
+		Quaternion m_LocalRotation = Quaternion.identity;
+		Vector3 m_LocalScale = Vector3.one;
 
 		protected Transform() { }
 
 		public bool hasChanged { get; set; }
 
-		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if (p == _parent || (p != null && p.IsChildOf(this))) return;
+			if (p == m_Parent || (p != null && p.IsChildOf(this))) return;
 			Vector3 pos = position;
 			Quaternion rot = rotation;
 			Vector3 scale = lossyScale;
-			bool wasActive = _gameObject.activeInHierarchy;
+			bool wasActive = m_GameObject.activeInHierarchy;
 			Detach();
-			if (p == null) Host.AddRoot(_gameObject);
+			if (p == null) Host.AddRoot(m_GameObject);
 			else
 			{
-				Host.RemoveRoot(_gameObject);
-				_parent = p;
-				p._children.Add(this);
+				Host.RemoveRoot(m_GameObject);
+				m_Parent = p;
+				p.m_Children.Add(this);
 			}
 			if (worldPositionStays)
 			{
 				rotation = rot;
 				position = pos;
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+				m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
 			hasChanged = true;
-			bool isActive = _gameObject.activeInHierarchy;
+			bool isActive = m_GameObject.activeInHierarchy;
 			if (wasActive != isActive) Host.HierarchyActiveChanged(this, isActive);
-			foreach (Component c in _gameObject.Live().ToArray())
+			foreach (Component c in m_GameObject.Live().ToArray())
 			{
 				Behaviour b = c as Behaviour;
-				if (b == null || b._awoken) Host.Send(c, "OnTransformParentChanged");
+				if (b == null || b.m_Awoken) Host.Send(c, "OnTransformParentChanged");
 			}
 		}
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
 		internal void Detach()
 		{
-			if (_parent != null) _parent._children.Remove(this);
-			_parent = null;
+			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			m_Parent = null;
 		}
 
-		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
-		public int childCount { get { return _children.Count; } }
-		public Transform GetChild(int index) { return _children[index]; }
-		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
+		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+		public int childCount { get { return m_Children.Count; } }
+		public Transform GetChild(int index) { return m_Children[index]; }
+		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 		public Transform Find(string path)
 		{
 			Transform t = this;
 			foreach (string part in path.Split('/'))
 			{
-				t = t._children.FirstOrDefault(c => c.name == part);
+				t = t.m_Children.FirstOrDefault(c => c.name == part);
 				if (t == null) return null;
 			}
 			return t;
@@ -373,40 +373,40 @@ namespace UnityEngine
 		public Transform FindChild(string path) { return Find(path); }
 		public bool IsChildOf(Transform p)
 		{
-			for (Transform t = this; t != null; t = t._parent)
+			for (Transform t = this; t != null; t = t.m_Parent)
 			{
 				if (t == p) return true;
 			}
 			return false;
 		}
-		public int GetSiblingIndex() { return _parent == null ? Host.RootIndex(_gameObject) : _parent._children.IndexOf(this); }
+		public int GetSiblingIndex() { return m_Parent == null ? Host.RootIndex(m_GameObject) : m_Parent.m_Children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
-			if (_parent == null) { Host.SetRootIndex(_gameObject, index); return; }
-			_parent._children.Remove(this);
-			_parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
+			if (m_Parent == null) { Host.SetRootIndex(m_GameObject, index); return; }
+			m_Parent.m_Children.Remove(this);
+			m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
 		}
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.SetParent(null); }
+		public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.SetParent(null); }
 
-		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
-		public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
-		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; hasChanged = true; } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
+		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
-			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
-			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+			set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation
 		{
-			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
+		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }

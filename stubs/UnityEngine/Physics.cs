@@ -67,15 +67,15 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		bool _enabled = true;
+		bool m_Enabled = true;
 		bool _isTrigger;
 
-		public bool enabled { get { return _enabled; } set { _enabled = value; } }
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get { return _isTrigger; } set { _isTrigger = value; } }
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
-		internal bool isLive { get { return this && _enabled && gameObject.activeInHierarchy; } }
+		internal bool isLive { get { return this && m_Enabled && gameObject.activeInHierarchy; } }
 
 		public Vector3 ClosestPointOnBounds(Vector3 position)
 		{

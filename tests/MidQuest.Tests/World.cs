@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using MidQuest.Play;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in holds static world state: tests run one at a time, each in an empty world.
@@ -18,6 +20,29 @@ namespace MidQuest.Tests
 			if (parent != null) go.transform.SetParent(parent, false);
 			go.transform.position = position;
 			return go;
+		}
+
+		// Loads the game scene as the start does and runs frames until the main menu is up.
+		protected static MQGameManager Boot(MQGameManager.Mode mode = MQGameManager.Mode.Sandbox)
+		{
+			GameScene.Register(mode);
+			SceneManager.LoadScene(0);
+			return RunUntil(() => MQGameManager.instance && MQGameManager.instance.uiManager.currentMenuID == "MainMenu");
+		}
+
+		// Boots and starts the game (as the intro does at its end); the player is in control in the first floor's hallway.
+		protected static MQGameManager Play(MQGameManager.Mode mode = MQGameManager.Mode.Sandbox)
+		{
+			MQGameManager game = Boot(mode);
+			game.StartGame();
+			return RunUntil(() => game.uiManager.currentMenuID == null);
+		}
+
+		protected static MQGameManager RunUntil(Func<bool> done, float seconds = 30f)
+		{
+			for (float t = 0f; t < seconds && !done(); t += 1f / 60f) Host.Frame();
+			Assert.True(done(), "timed out");
+			return MQGameManager.instance;
 		}
 
 		protected static void Frames(int count)

@@ -25,6 +25,7 @@ namespace UnityEngine
 		}
 	}
 
+	[System.Serializable]
 	public class Gradient
 	{
 		GradientColorKey[] _colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
