@@ -243,6 +243,8 @@ public class MQControls : PlayerActionSet
         _inputPause.AddDefaultBinding(InputControlType.Options);
         _inputPause.AddDefaultBinding(InputControlType.Pause);
         _inputPause.AddDefaultBinding(InputControlType.Menu);
+
+        _inputDemoRestart.AddDefaultBinding(Key.F5);
         
 
         _inputMoveLeft.AddDefaultBinding(Key.A);

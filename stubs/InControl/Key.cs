@@ -18,6 +18,7 @@ namespace InControl
 		LeftArrow,
 		RightArrow,
 		UpArrow,
-		DownArrow
+		DownArrow,
+		F5
 	}
 }

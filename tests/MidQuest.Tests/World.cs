@@ -35,7 +35,9 @@ namespace MidQuest.Tests
 		{
 			MQGameManager game = Boot(mode);
 			game.StartGame();
-			return RunUntil(() => game.uiManager.currentMenuID == null);
+			RunUntil(() => game.uiManager.currentMenuID == null);
+			Host.Run(1f);
+			return game;
 		}
 
 		protected static MQGameManager RunUntil(Func<bool> done, float seconds = 30f)

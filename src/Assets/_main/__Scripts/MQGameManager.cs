@@ -223,6 +223,7 @@ public class MQGameManager : MonoBehaviour
     {
 		System.GC.Collect ();
 		_uiManager = transform.parent.GetComponentInChildren<MQUIManager> ();
+		TTInputManager.RegisterPersistant("DemoRestart", OnDemoRestartPressed, TTInputManager.State.Pressed);
 
 		MQFadeToBlack.instance.SetToBlack ();
 		PauseGame (true);
