@@ -48,6 +48,7 @@ namespace FMOD.Studio
 		private ATTRIBUTES_3D _attributes;
 		private Transform _attachedTransform;
 		private int _timelinePosition;
+		private int _startFrame = -1;
 
 		public string path { get; private set; }
 		public PLAYBACK_STATE state { get; private set; }
@@ -90,6 +91,7 @@ namespace FMOD.Studio
 		{
 			_timelinePosition = 0;
 			state = PLAYBACK_STATE.PLAYING;
+			_startFrame = UnityEngine.Time.frameCount;
 			startCount++;
 			return RESULT.OK;
 		}
@@ -108,7 +110,8 @@ namespace FMOD.Studio
 
 		public RESULT getPlaybackState(out PLAYBACK_STATE state)
 		{
-			state = this.state;
+			// as FMOD's, a started event is STARTING until the next update (the next frame)
+			state = this.state == PLAYBACK_STATE.PLAYING && _startFrame == UnityEngine.Time.frameCount ? PLAYBACK_STATE.STARTING : this.state;
 			return RESULT.OK;
 		}
 

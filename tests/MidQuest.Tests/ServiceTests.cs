@@ -136,6 +136,7 @@ namespace MidQuest.Tests
 			EventInstance beat = FMODUnity.RuntimeManager.instances.Single();
 
 			heart.activeState = MQHeartBeat.BeatFrequency.Fast;
+			Frames(1);
 			PLAYBACK_STATE playing;
 			beat.getPlaybackState(out playing);
 			Assert.Equal(PLAYBACK_STATE.PLAYING, playing);

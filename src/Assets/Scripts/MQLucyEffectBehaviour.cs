@@ -114,6 +114,7 @@ public class MQLucyEffectBehaviour : MonoBehaviour
 
   public void ResetInstantly()
   {
+    if (!_lucy) { return; } //never started: no effects to reset
     StopAllCoroutines();
     _isRamping = false;
     _contrast.outOfProximity();

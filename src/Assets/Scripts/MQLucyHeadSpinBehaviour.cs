@@ -218,6 +218,7 @@ public class MQLucyHeadSpinBehaviour : TTStateMachineBehaviour<MQHeadSpinState>
 
   public void ResetInstantly()
   {
+    if (!_lucy) { return; } //never started (Lucy was never active): nothing to put back
       Debug.Log("Stopping instantly in MQLucyHeadSpinBehaviour.", gameObject);
     StopAllCoroutines();
     _coroutineIsRunning = false;

@@ -258,6 +258,7 @@ public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
     }
     public void movementFinished()
     {
+        _coroutineStarted = false;
         _pickUpObject.gameObject.layer = _restoreLayer;
 
         // set children layers

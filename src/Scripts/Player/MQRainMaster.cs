@@ -74,7 +74,7 @@ public class MQRainMaster : TTStateMachineBehaviour<MQRainMaster.RainIntensity>
             _baseIntensity = 0;
             for (int i = 0; i < (int)activeState; i++)
                 _baseIntensity += _intensityRanges[i];
-            _intensityRange = _baseIntensity + _intensityRanges[(int)activeState];
+            _intensityRange = _intensityRanges[(int)activeState];
 
             //set the intensity range at the floor minimum level
             SetRainIntensity(_baseIntensity);

@@ -516,7 +516,8 @@ public class MQSBFrameController : MonoBehaviour
         MQDialogData dialogData = MQDialogData.Load(_frames[_currentFrame]._dialogAsset);
         yield return StartCoroutine(MQDialog.instance.PlayDialogLines(dialogLines, dialogData, this));
         
-        _eventManager.NotifyObserversOfEvent(Event.DialogFinished);
+        if (MQDialog.instance.runningDialog == null) //not cut off by newer lines (StopDialog has told the observers)
+            _eventManager.NotifyObserversOfEvent(Event.DialogFinished);
     }
 
     public void AddActionAtStart(Component comp, MethodInfo info)

@@ -13,7 +13,7 @@ public class MQWaitForZone : CustomYieldInstruction {
 	//	Properties
 	public override bool keepWaiting {
 		get {
-			return _zone.isLoading && !(_zone.activeState == _period);
+			return _zone.isLoading || !(_zone.activeState == _period);
 		}
 	}
 }

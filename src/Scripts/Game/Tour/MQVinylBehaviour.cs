@@ -18,6 +18,7 @@ public class MQVinylBehaviour : MonoBehaviour
 	public bool _isPlaying;
 
 	public void Play(){
+		CancelInvoke("StopRecordPlayer");
 		if (_audioInstance == null){
 			_audioInstance = FMODUnity.RuntimeManager.CreateInstance(_vinylAudio);
 			_audioInstance.getParameter("Vinyl FX", out _audioVinylParam);

@@ -165,6 +165,7 @@ public class MQLucyLungeBehaviour : MonoBehaviour
 
 	public void ResetLucy()
 	{
+		if(!_prevParentObj) { return; } //she has not lunged: nothing to put back
 		transform.parent = _prevParentObj;
 		transform.position = _prevPosition;
 

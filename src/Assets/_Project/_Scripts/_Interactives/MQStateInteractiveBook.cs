@@ -16,6 +16,9 @@ public class MQStateInteractiveBook : MQUnseenStateBehaviour<InteractiveBookStat
 		_inspectable = GetComponent<MQInspectableBehaviour>();
 		if (_inspectable != null)
 			_inspectable.RegisterAllObserver( InspectableDelegate, true );
+		_pickupable = GetComponent<MQPickupableBehaviour>();
+		if (_pickupable != null)
+			_pickupable.RegisterAllObserver( PickupableDelegate, true );
 	}
 	#endregion
 
@@ -40,7 +43,7 @@ public class MQStateInteractiveBook : MQUnseenStateBehaviour<InteractiveBookStat
 			// register the interactive book
 			TTInputManager.RegisterPersistant("Interact", Interact, TTInputManager.State.Pressed );
 		}
-		else
+		else if ( state != PickUpState.Inspected ) // inspecting opens the book (InspectableDelegate), keep it open
 		{
 			// remove interactive book hook-up
 			TTInputManager.Remove("Interact", Interact );

@@ -47,7 +47,7 @@ public class MQFireplaceBehaviour : MQUnseenStateBehaviour<FlameState>
 	void Active_EnterState()
 	{
         if (_flicker) _flicker.enableFlicker(true);
-		_audioInstance.start();
+		OnTimePeriodChanged( MQZoneManager.instance.GetZoneComponent( _location ).activeState );
 Debug.Log("Audio Started " + this.gameObject.name);
         _fireParticle.Play();
 		_smokeParticle.Play();
@@ -78,7 +78,7 @@ Debug.Log("Audio Started " + this.gameObject.name);
 
 	private void OnTimePeriodChanged( MQZoneManager.TimePeriod period )
 	{
-		if( period == MQZoneManager.TimePeriod.Past1958 )
+		if( period == MQZoneManager.TimePeriod.Past1958 && activeState == FlameState.Active )
 		{
 			if( _audioInstance != null ) _audioInstance.start()	;
 		}

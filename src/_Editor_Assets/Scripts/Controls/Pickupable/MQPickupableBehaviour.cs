@@ -746,6 +746,7 @@ public class MQPickupableBehaviour : TTStateMachineBehaviour<PickUpState> {
         StartCoroutine( TTCoroutines.MoveObject( _head.transform, new Vector3( _controller.transform.position.x, _controller.transform.position.y + _headLocalY, _controller.transform.position.z ), _dropTime ) );
         Vector3 bobDown = _head.transform.rotation.eulerAngles;
         bobDown.x = 0.0f;
+        StartCoroutine( TTCoroutines.RotateObjectToTargetRotation( _head.transform, bobDown, _dropTime ) );
         Invoke( "BobFinished", _dropTime );
     }
 

@@ -122,7 +122,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 		GetLatestRotationValues();
 	}
 
-	void OnDestroyed() {
+	void OnDestroy() {
 
 		if(_audioInstance!=null) {
 			_audioInstance.release();
@@ -161,7 +161,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 	protected override bool ShouldChangeToState(object newState) {
 		DoorState state=(DoorState) (int) newState;
 		if(state == DoorState.Interact) {
-			if(activeState == DoorState.Closed || activeState == DoorState.Opening) {
+			if(activeState == DoorState.Closing || activeState == DoorState.Opening) {
 				return false;
 			}
 		}
@@ -421,7 +421,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 		_doorOpen=false;
 		_tooCloseToDoor=true;
 
-		if(_hover!=null) {
+		if(_hover!=null && _stateLocked.activeState != LockedState.Locked) {
 			_hover.UpdateHoverText("Open");
 		}
 	}
@@ -466,6 +466,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 	}
 
 	void DoorHasClosed() {
+		NotifyZonesOfDoorChanges();
 		activeState=DoorState.Closed;
 	}
 

@@ -48,6 +48,7 @@ public class MQStateLocked : MQUnseenStateBehaviour<LockedState>
 		{
 			_audioInstanceLocked.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
 			_audioInstanceLocked.release();
+			_audioInstanceLocked = null;
 		}
 	}
 

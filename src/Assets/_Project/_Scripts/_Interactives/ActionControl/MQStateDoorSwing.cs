@@ -78,13 +78,13 @@ public class MQStateDoorSwing : TTStateMachineBehaviour<DoorSwingState>
 
         if ( _flip == false )
 		{
-            _angleVector.y = 0 + _angle;
+            _angleVector.y = _stateDoor._doorYawClosed + _angle;
         }
 		else
 		{
-            _angleVector.y = 0 - _angle;
+            _angleVector.y = _stateDoor._doorYawClosed - _angle;
         }
 
-        transform.eulerAngles = _angleVector;
+        transform.localEulerAngles = _angleVector;
     }
 }

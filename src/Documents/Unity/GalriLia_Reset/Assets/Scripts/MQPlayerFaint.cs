@@ -154,8 +154,8 @@ public class MQPlayerFaint : TTStateMachineBehaviour<PlayerFaintState>
 			time					+= Time.deltaTime * 1.0f / _dropSpeed;
 
 			animCounter = Mathf.Lerp ( 0, 1, TTEasing.EaseInOut ( time, TTEasing.Type.Quadratic ) );
-			index			= (int)( animCounter * ( _nodes.Length - 1 ) );
-			frameCounter	= animCounter * ( _nodes.Length - 1 ) - index;
+			index			= Mathf.Min ( (int)( animCounter * _nodes.Length ), _nodes.Length - 1 );
+			frameCounter	= animCounter * _nodes.Length - index;
 		
 			transform.position	= Vector3.Lerp ( nodePositions[ index ], nodePositions [ index + 1 ], frameCounter );
 			transform.rotation  = Quaternion.Lerp ( nodeRotations [ index ], nodeRotations [ index + 1 ], frameCounter );

@@ -164,7 +164,7 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 		Vector3		rayDirection	= _player.transform.position - pos;
 		RaycastHit	raycast;
 		
-		Physics.Raycast ( _player.transform.position, rayDirection, out raycast, rayDirection.magnitude + 1 );
+		Physics.Raycast ( pos, rayDirection, out raycast, rayDirection.magnitude + 1 );
 
 		return ( raycast.collider == null || raycast.collider.gameObject.layer != LayerMask.NameToLayer ( "Player" ) );
 	}
