@@ -108,17 +108,6 @@ namespace FMODUnity
 			_instance.start();
 		}
 
-		public void Stop()
-		{
-			if (_instance == null)
-			{
-				return;
-			}
-			_instance.stop(STOP_MODE.ALLOWFADEOUT);
-			_instance.release();
-			_instance = null;
-		}
-
 		public void SetParameter(string name, float value)
 		{
 			_parameters[name] = value;

@@ -13,10 +13,8 @@ namespace FMOD.Studio
 	public enum PLAYBACK_STATE
 	{
 		PLAYING,
-		SUSTAINING,
 		STOPPED,
 		STARTING,
-		STOPPING,
 	}
 
 	public class ParameterInstance
@@ -32,12 +30,6 @@ namespace FMOD.Studio
 		public RESULT setValue(float value)
 		{
 			this.value = value;
-			return RESULT.OK;
-		}
-
-		public RESULT getValue(out float value)
-		{
-			value = this.value;
 			return RESULT.OK;
 		}
 	}
@@ -56,7 +48,6 @@ namespace FMOD.Studio
 		public bool paused { get; internal set; }
 		public bool released { get; private set; }
 		public int startCount { get; private set; }
-		public Transform attachedTransform { get { return _attachedTransform; } }
 		public IEnumerable<ParameterInstance> parameters { get { return _parameters.Values; } }
 
 		public ATTRIBUTES_3D attributes

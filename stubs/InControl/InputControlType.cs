@@ -3,7 +3,6 @@ namespace InControl
 {
 	public enum InputControlType
 	{
-		None,
 		LeftStickUp,
 		LeftStickDown,
 		LeftStickLeft,
@@ -20,7 +19,6 @@ namespace InControl
 		RightTrigger,
 		Action1,
 		Action2,
-		Action3,
 		Action4,
 		Back,
 		Start,

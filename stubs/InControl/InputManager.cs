@@ -55,16 +55,6 @@ namespace InControl
 			get { return _y; }
 		}
 
-		public Vector2 Value
-		{
-			get { return new Vector2(_x, _y); }
-		}
-
-		public static implicit operator Vector2(TwoAxisInputControl control)
-		{
-			return control.Value;
-		}
-
 		public static implicit operator Vector3(TwoAxisInputControl control)
 		{
 			return new Vector3(control.X, control.Y, 0.0f);

@@ -3,7 +3,6 @@ namespace InControl
 {
 	public enum Key
 	{
-		None,
 		LeftShift,
 		Escape,
 		A,

@@ -3,7 +3,6 @@ namespace InControl
 {
 	public enum Mouse
 	{
-		None,
 		NegativeX,
 		PositiveX,
 		NegativeY,

@@ -65,20 +65,6 @@ namespace InControl
 			}
 		}
 
-		public float LastValue
-		{
-			get
-			{
-				InputDevice device = InputManager.ActiveDevice;
-				float value = 0.0f;
-				for (int i = 0; i < _bindings.Count; ++i)
-				{
-					value = System.Math.Max(value, _bindings[i].GetPreviousValue(device));
-				}
-				return value;
-			}
-		}
-
 		public bool IsPressed
 		{
 			get

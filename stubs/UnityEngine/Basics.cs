@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float _time, _unscaledTime, _deltaTime, _unscaledDeltaTime, _fixedTime;
+		static float _time, _unscaledTime, _deltaTime, _fixedTime;
 		static int _frameCount;
 
 		public static float timeScale = 1f;
@@ -16,17 +16,14 @@ namespace UnityEngine
 
 		public static float time { get { return Host._inFixedStep ? _fixedTime : _time; } }
 		public static float deltaTime { get { return Host._inFixedStep ? fixedDeltaTime : _deltaTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float unscaledTime { get { return _unscaledTime; } }
-		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
 		public static float fixedTime { get { return _fixedTime; } }
 		public static float realtimeSinceStartup { get { return _unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return _time; } }
 		public static int frameCount { get { return _frameCount; } }
 
 		internal static void ResetClock()
 		{
-			_time = _unscaledTime = _deltaTime = _unscaledDeltaTime = _fixedTime = 0f;
+			_time = _unscaledTime = _deltaTime = _fixedTime = 0f;
 			_frameCount = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
@@ -35,7 +32,6 @@ namespace UnityEngine
 		internal static void BeginFrame(float dt)
 		{
 			_frameCount++;
-			_unscaledDeltaTime = dt;
 			_unscaledTime += dt;
 			_deltaTime = Mathf.Min(dt, maximumDeltaTime) * timeScale;
 			_time += _deltaTime;
@@ -44,12 +40,10 @@ namespace UnityEngine
 		internal static void BeginFixedStep() { _fixedTime += fixedDeltaTime; }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		static void Write(LogType type, string text)
 		{
 			string line = (type == LogType.Log ? "Log" : type.ToString()) + ": " + text;
@@ -63,26 +57,16 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Convert.ToString(message)); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, Convert.ToString(message)); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public static class Application
 	{
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static string version { get { return "1.0"; } }
 
 		public static void Quit()
 		{
@@ -91,7 +75,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor
 	{
@@ -101,22 +85,15 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41,
-		Asterisk = 42, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+		Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-		Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
-		LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
 		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
 		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-		Delete = 127,
-		Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260, Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265,
-		KeypadPeriod = 266, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, KeypadEquals = 272,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
 		F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293,
-		Numlock = 300, CapsLock = 301, ScrollLock = 302, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
-		RightAlt = 307, LeftAlt = 308, RightCommand = 309, LeftCommand = 310, LeftWindows = 311, RightWindows = 312,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
+		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
+		RightAlt = 307, LeftAlt = 308,
+		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
 	}
 
 	public static class Input
@@ -126,8 +103,6 @@ namespace UnityEngine
 		static HashSet<KeyCode> _holds = new HashSet<KeyCode>();
 		static HashSet<KeyCode> _presses = new HashSet<KeyCode>();
 		static Vector2 _mouse, _nextMouse;
-
-		public static Vector3 mousePosition = new Vector3(960f, 540f, 0f);
 
 		// stand-in only: the host's and tests' hands on the keyboard and mouse
 		public static void Press(KeyCode key) { _presses.Add(key); }
@@ -156,12 +131,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return _held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _held.Contains(key) && !_previous.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !_held.Contains(key) && _previous.Contains(key); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return _held.Count > 0; } }
-		public static bool anyKeyDown { get { return _held.Any(k => !_previous.Contains(k)); } }
 
 		public static float GetAxisRaw(string axis)
 		{
@@ -172,7 +141,6 @@ namespace UnityEngine
 				default: return 0f;
 			}
 		}
-		public static float GetAxis(string axis) { return GetAxisRaw(axis); }
 	}
 
 	public struct LayerMask
@@ -189,20 +157,8 @@ namespace UnityEngine
 
 		public int value { get { return _mask; } set { _mask = value; } }
 		public static implicit operator int(LayerMask mask) { return mask._mask; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { _mask = value }; }
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(sLayers, string.IsNullOrEmpty(layerName) ? "\0" : layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? sLayers[layer] ?? "" : ""; }
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0) mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 
 	public interface ISerializationCallbackReceiver
@@ -215,17 +171,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 }
 

@@ -8,19 +8,15 @@ namespace UnityEngine
 	public enum RenderingPath
 	{
 		UsePlayerSettings = -1,
-		VertexLit = 0,
 		Forward = 1,
-		DeferredLighting = 2,
-		DeferredShading = 3
+		DeferredLighting = 2
 	}
 
 	[Flags]
 	public enum DepthTextureMode
 	{
 		None = 0,
-		Depth = 1,
-		DepthNormals = 2,
-		MotionVectors = 4
+		Depth = 1
 	}
 
 	public static class Screen
@@ -37,9 +33,6 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float aspect { get; set; } = 16f / 9f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public RenderTexture targetTexture { get; set; }
 		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 		public DepthTextureMode depthTextureMode { get; set; }
 
@@ -95,25 +88,12 @@ namespace UnityEngine
 			return new Ray(origin, rot * local);
 		}
 
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			return ViewportPointToRay(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
-		}
-
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
 			float tanV = TanHalfVertical;
 			float z = local.z;
 			return new Vector3((local.x / (z * tanV * aspect) + 1f) * 0.5f, (local.y / (z * tanV) + 1f) * 0.5f, z);
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			float tanV = TanHalfVertical;
-			float z = position.z;
-			Vector3 local = new Vector3((position.x * 2f - 1f) * tanV * aspect * z, (position.y * 2f - 1f) * tanV * z, z);
-			return transform.position + transform.rotation * local;
 		}
 	}
 }

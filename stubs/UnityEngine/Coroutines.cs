@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's coroutine handles and yield instructions (the host resumes them, see Host.cs).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,7 +11,6 @@ namespace UnityEngine
 		internal readonly MonoBehaviour _owner;
 		internal readonly IEnumerator _root;
 		internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
-		internal readonly string _methodName;
 		internal YieldInstruction _wait;
 		internal int _frame;
 		internal float _until;
@@ -23,8 +21,6 @@ namespace UnityEngine
 			_owner = owner;
 			_root = routine;
 			_stack.Push(routine);
-			string typeName = routine.GetType().Name;
-			if (typeName.StartsWith("<") && typeName.IndexOf('>') > 1) _methodName = typeName.Substring(1, typeName.IndexOf('>') - 1);
 		}
 	}
 
@@ -53,20 +49,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
 	}
 
-	public class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-		public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting { get { return !_predicate(); } }
-	}
-
-	public class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-		public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting { get { return _predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal int _sceneIndex;
@@ -77,6 +59,5 @@ namespace UnityEngine
 		public bool isDone { get { return _isDone; } }
 		public float progress { get { return _progress; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 }

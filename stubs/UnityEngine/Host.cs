@@ -35,7 +35,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string method;
 			public float time;
-			public float repeat;
 		}
 
 		static Host() { Reset(); }
@@ -55,7 +54,7 @@ namespace UnityEngine
 			_buildScenes = new List<KeyValuePair<string, Action>>();
 			_scenes = new List<SceneData>();
 			_pendingLoads = new List<AsyncOperation>();
-			_activeScene = NewScene("Untitled", "", -1);
+			_activeScene = NewScene("Untitled", "");
 			_dontDestroyScene = null;
 			_buildingScene = null;
 			_inFixedStep = false;
@@ -212,9 +211,9 @@ namespace UnityEngine
 			foreach (Transform c in t.m_Children) Collect(c, all);
 		}
 
-		internal static SceneData NewScene(string name, string path, int buildIndex)
+		internal static SceneData NewScene(string name, string path)
 		{
-			SceneData s = new SceneData { name = name, path = path, buildIndex = buildIndex, isLoaded = true };
+			SceneData s = new SceneData { name = name, path = path, isLoaded = true };
 			_scenes.Add(s);
 			return s;
 		}
@@ -225,7 +224,6 @@ namespace UnityEngine
 			if (!g.m_Scene.data.roots.Contains(g)) g.m_Scene.data.roots.Add(g);
 		}
 		internal static void RemoveRoot(GameObject g) { if (g.m_Scene.data != null) g.m_Scene.data.roots.Remove(g); }
-		internal static int RootIndex(GameObject g) { return g.m_Scene.data.roots.IndexOf(g); }
 		internal static void SetRootIndex(GameObject g, int index)
 		{
 			List<GameObject> roots = g.m_Scene.data.roots;
@@ -238,7 +236,7 @@ namespace UnityEngine
 			GameObject g = o is Component ? ((Component)o).gameObject : o as GameObject;
 			if (g == null) return;
 			g = g.transform.root.gameObject;
-			if (_dontDestroyScene == null) _dontDestroyScene = NewScene("DontDestroyOnLoad", "", -1);
+			if (_dontDestroyScene == null) _dontDestroyScene = NewScene("DontDestroyOnLoad", "");
 			RemoveRoot(g);
 			g.m_Scene = new Scene(_dontDestroyScene);
 			AddRoot(g);
@@ -392,25 +390,20 @@ namespace UnityEngine
 			Finish(co);
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
-			_invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, repeat = repeat });
+			_invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time });
 		}
 		internal static void CancelInvokes(MonoBehaviour owner, string method)
 		{
 			_invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return _invokes.Any(i => i.owner == owner && (method == null || i.method == method));
 		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry i in _invokes.OrderBy(i => i.time).ToArray())
 			{
 				if (i.time > Time.time || !_invokes.Contains(i)) continue;
-				if (i.repeat > 0f) i.time += i.repeat;
-				else _invokes.Remove(i);
+				_invokes.Remove(i);
 				if (!Send(i.owner, i.method)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
 			}
 		}
@@ -556,7 +549,7 @@ namespace UnityEngine
 			}
 			KeyValuePair<string, Action> entry = _buildScenes[index];
 			string name = SceneName(entry.Key);
-			SceneData scene = NewScene(name, entry.Key, index);
+			SceneData scene = NewScene(name, entry.Key);
 			if (!additive) _activeScene = scene;
 			SceneData previous = _buildingScene;
 			_buildingScene = scene;
@@ -595,7 +588,6 @@ namespace UnityEngine
 	{
 		public string name;
 		public string path;
-		public int buildIndex;
 		public bool isLoaded;
 		public List<GameObject> roots = new List<GameObject>();
 	}

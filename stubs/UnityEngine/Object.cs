@@ -3,13 +3,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -22,7 +21,6 @@ namespace UnityEngine
 		internal virtual string NameOf() { return _name; }
 		internal virtual void SetName(string value) { _name = value ?? ""; }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return _id; }
 		public override int GetHashCode() { return _id; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -48,11 +46,8 @@ namespace UnityEngine
 
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null, null, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Host.Clone(original, parent, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Host.Clone(original, null, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Host.Clone(original, parent, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Host.Clone(original, null, position, rotation); }
 
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
@@ -74,7 +69,6 @@ namespace UnityEngine
 		int _layer;
 		string _tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -95,7 +89,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get { return _layer; } set { _layer = value; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
-		public bool isStatic { get; set; }
 		public Scene scene { get { return transform.root.gameObject.m_Scene; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
@@ -131,10 +124,7 @@ namespace UnityEngine
 			Host.Register(c);
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (r != null && GetComponent(r) == null) AddComponent(r);
-				}
+				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			}
 			Host.ComponentAdded(c);
 			return c;
@@ -146,7 +136,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return Live().FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public Component GetComponent(string type) { return Live().FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type); }
 		public T[] GetComponents<T>() { return Live().OfType<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return Live().Where(c => type.IsInstanceOfType(c)).ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -164,7 +153,6 @@ namespace UnityEngine
 			foreach (Transform child in t.m_Children.ToArray()) CollectChildren(child, includeInactive, found);
 		}
 		public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive)
 		{
 			List<T> found = new List<T>();
@@ -174,9 +162,6 @@ namespace UnityEngine
 			}
 			return found.ToArray();
 		}
-
-		public void SendMessage(string method) { foreach (Component c in Live().ToArray()) Host.Send(c, method); }
-		public void SendMessage(string method, object value) { foreach (Component c in Live().ToArray()) Host.Send(c, method, value); }
 
 		public static GameObject Find(string name)
 		{
@@ -224,19 +209,12 @@ namespace UnityEngine
 		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
-		public void SendMessage(string method) { m_GameObject.SendMessage(method); }
 
 		internal override void DestroyNow()
 		{
@@ -277,28 +255,13 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Host.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? new object[0] : new[] { value }));
-		}
 		public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c._root == routine); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) Host.StopCoroutines(this, c => c == routine); }
-		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c._methodName == methodName); }
 		public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 
-		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Host.CancelInvokes(this, null); }
+		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time); }
 		public void CancelInvoke(string methodName) { Host.CancelInvokes(this, methodName); }
-		public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
-		public bool IsInvoking() { return Host.IsInvoking(this, null); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public enum Space { World, Self }
@@ -379,7 +342,6 @@ namespace UnityEngine
 			}
 			return false;
 		}
-		public int GetSiblingIndex() { return m_Parent == null ? Host.RootIndex(m_GameObject) : m_Parent.m_Children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) { Host.SetRootIndex(m_GameObject, index); return; }
@@ -387,8 +349,6 @@ namespace UnityEngine
 			m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
 		}
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.SetParent(null); }
 
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; hasChanged = true; } }
@@ -419,31 +379,13 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			Vector3 s = lossyScale;
-			Vector3 r = Quaternion.Inverse(rotation) * v;
-			return new Vector3(Div(r.x, s.x), Div(r.y, s.y), Div(r.z, s.z));
-		}
 
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-		public void Translate(Vector3 t, Space space) { position += space == Space.Self ? TransformDirection(t) : t; }
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space space)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
 			if (space == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space space)
-		{
-			if (space == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
@@ -451,16 +393,11 @@ namespace UnityEngine
 			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
 		public void LookAt(Vector3 target, Vector3 worldUp)
 		{
 			Vector3 d = target - position;
 			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-
-		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 	}
 }

@@ -8,14 +8,12 @@ namespace UnityEngine
 	{
 		Force = 0,
 		Impulse = 1,
-		VelocityChange = 2,
 		Acceleration = 5
 	}
 
 	public enum QueryTriggerInteraction
 	{
 		UseGlobal = 0,
-		Ignore = 1,
 		Collide = 2
 	}
 
@@ -24,7 +22,6 @@ namespace UnityEngine
 	{
 		None = 0,
 		Sides = 1,
-		Above = 2,
 		Below = 4
 	}
 
@@ -35,11 +32,6 @@ namespace UnityEngine
 		FreezePositionX = 2,
 		FreezePositionY = 4,
 		FreezePositionZ = 8,
-		FreezePosition = 14,
-		FreezeRotationX = 16,
-		FreezeRotationY = 32,
-		FreezeRotationZ = 64,
-		FreezeRotation = 112,
 		FreezeAll = 126
 	}
 
@@ -82,11 +74,6 @@ namespace UnityEngine
 			return bounds.ClosestPoint(position);
 		}
 
-		public Vector3 ClosestPoint(Vector3 position)
-		{
-			return bounds.ClosestPoint(position);
-		}
-
 		internal static Bounds BoxBounds(Transform t, Vector3 center, Vector3 size)
 		{
 			Vector3 half = size * 0.5f;
@@ -121,7 +108,6 @@ namespace UnityEngine
 		Vector3 _center = Vector3.zero;
 		float _radius = 0.5f;
 
-		public Vector3 center { get { return _center; } set { _center = value; } }
 		public float radius { get { return _radius; } set { _radius = value; } }
 
 		public override Bounds bounds
@@ -135,73 +121,14 @@ namespace UnityEngine
 		}
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		Vector3 _center = Vector3.zero;
-		float _radius = 0.5f;
-		float _height = 2f;
-		int _direction = 1;
-
-		public Vector3 center { get { return _center; } set { _center = value; } }
-		public float radius { get { return _radius; } set { _radius = value; } }
-		public float height { get { return _height; } set { _height = value; } }
-		public int direction { get { return _direction; } set { _direction = value; } }
-
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 s = transform.lossyScale;
-				int axis = Mathf.Clamp(_direction, 0, 2);
-				float radiusScale = axis == 0 ? MaxAbs(s.y, s.z) : axis == 1 ? MaxAbs(s.x, s.z) : MaxAbs(s.x, s.y);
-				float r = Mathf.Abs(_radius) * radiusScale;
-				Vector3 axisLocal = Vector3.zero;
-				axisLocal[axis] = 1f;
-				Vector3 axisWorld = transform.TransformVector(axisLocal);
-				float halfSegment = Mathf.Max(0f, Mathf.Abs(_height) * 0.5f * axisWorld.magnitude - r);
-				Vector3 c = transform.TransformPoint(_center);
-				Vector3 offset = axisWorld.normalized * halfSegment;
-				Vector3 ext = new Vector3(Mathf.Abs(offset.x) + r, Mathf.Abs(offset.y) + r, Mathf.Abs(offset.z) + r);
-				return new Bounds(c, ext * 2f);
-			}
-		}
-	}
-
-	public class MeshCollider : Collider
-	{
-		public override Bounds bounds
-		{
-			get
-			{
-				Renderer r = GetComponent<Renderer>();
-				if (r != null)
-					return r.bounds;
-				return BoxBounds(transform, Vector3.zero, Vector3.one);
-			}
-		}
-	}
-
 	public class CharacterController : Collider
 	{
 		Vector3 _center = Vector3.zero;
 		float _height = 2f;
 		float _radius = 0.5f;
-		float _slopeLimit = 45f;
-		float _stepOffset = 0.3f;
-		float _skinWidth = 0.08f;
 		bool _isGrounded;
-		Vector3 _velocity;
-		CollisionFlags _collisionFlags;
 
-		public Vector3 center { get { return _center; } set { _center = value; } }
-		public float height { get { return _height; } set { _height = value; } }
-		public float radius { get { return _radius; } set { _radius = value; } }
-		public float slopeLimit { get { return _slopeLimit; } set { _slopeLimit = value; } }
-		public float stepOffset { get { return _stepOffset; } set { _stepOffset = value; } }
-		public float skinWidth { get { return _skinWidth; } set { _skinWidth = value; } }
 		public bool isGrounded { get { return _isGrounded; } }
-		public Vector3 velocity { get { return _velocity; } }
-		public CollisionFlags collisionFlags { get { return _collisionFlags; } }
 
 		public override Bounds bounds
 		{
@@ -259,11 +186,6 @@ namespace UnityEngine
 			}
 
 			_isGrounded = grounded;
-			_collisionFlags = flags;
-			float dt = Time.deltaTime;
-			_velocity = dt > 0f ? (t.position - start) / dt : Vector3.zero;
-			if (grounded && _velocity.y < 0f)
-				_velocity.y = 0f;
 			return flags;
 		}
 	}
@@ -271,20 +193,14 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		float _mass = 1f;
-		float _drag;
-		float _angularDrag = 0.05f;
 		bool _useGravity = true;
 		bool _isKinematic;
 		Vector3 _velocity;
 		Vector3 _angularVelocity;
 		RigidbodyConstraints _constraints;
 
-		public float mass { get { return _mass; } set { _mass = value; } }
-		public float drag { get { return _drag; } set { _drag = value; } }
-		public float angularDrag { get { return _angularDrag; } set { _angularDrag = value; } }
 		public bool useGravity { get { return _useGravity; } set { _useGravity = value; } }
 		public bool isKinematic { get { return _isKinematic; } set { _isKinematic = value; } }
-		public Vector3 velocity { get { return _velocity; } set { _velocity = value; } }
 		public Vector3 angularVelocity { get { return _angularVelocity; } set { _angularVelocity = value; } }
 		public RigidbodyConstraints constraints { get { return _constraints; } set { _constraints = value; } }
 
@@ -298,16 +214,6 @@ namespace UnityEngine
 		{
 			if (!_isKinematic)
 				_angularVelocity += Change(torque, mode);
-		}
-
-		public void MovePosition(Vector3 position)
-		{
-			transform.position = position;
-		}
-
-		public void MoveRotation(Quaternion rot)
-		{
-			transform.rotation = rot;
 		}
 
 		Vector3 Change(Vector3 amount, ForceMode mode)
@@ -341,7 +247,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
 
@@ -363,32 +268,14 @@ namespace UnityEngine
 			queriesHitTriggers = true;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			RaycastHit hit;
-			return Cast(origin, direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			return Cast(origin, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 		}
 
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			RaycastHit hit;
-			return Cast(ray.origin, ray.direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			return Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			RaycastHit hit;
-			return Linecast(start, end, out hit, layerMask, queryTriggerInteraction);
 		}
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -403,7 +290,8 @@ namespace UnityEngine
 			float length = direction.magnitude;
 			if (length < 1e-12f)
 				return false;
-			Vector3 dir = direction / length;
+			Ray ray = new Ray(origin, direction);
+			Vector3 dir = ray.direction;
 			bool hitTriggers = query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
 			bool found = false;
 			float best = float.PositiveInfinity;
@@ -413,7 +301,7 @@ namespace UnityEngine
 					continue;
 				float distance;
 				Vector3 normal;
-				if (!RayBox(c.bounds, origin, dir, out distance, out normal) || distance > maxDistance || distance >= best)
+				if (!RayBox(c.bounds, ray, out distance, out normal) || distance > maxDistance || distance >= best)
 					continue;
 				best = distance;
 				found = true;
@@ -425,49 +313,16 @@ namespace UnityEngine
 			return found;
 		}
 
-		static bool RayBox(Bounds b, Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
+		static bool RayBox(Bounds b, Ray ray, out float distance, out Vector3 normal)
 		{
-			distance = 0f;
 			normal = Vector3.zero;
-			if (b.Contains(origin))
-				return false;
-			Vector3 lo = b.min;
-			Vector3 hi = b.max;
-			float tEnter = float.NegativeInfinity;
-			float tExit = float.PositiveInfinity;
-			int enterAxis = -1;
-			for (int i = 0; i < 3; i++)
+			int enterAxis;
+			if (b.Contains(ray.origin) || !b.IntersectRay(ray, out distance, out enterAxis) || enterAxis < 0 || distance < 0f)
 			{
-				float o = origin[i];
-				float d = dir[i];
-				if (Mathf.Abs(d) < 1e-12f)
-				{
-					if (o < lo[i] || o > hi[i])
-						return false;
-					continue;
-				}
-				float t1 = (lo[i] - o) / d;
-				float t2 = (hi[i] - o) / d;
-				if (t1 > t2)
-				{
-					float swap = t1;
-					t1 = t2;
-					t2 = swap;
-				}
-				if (t1 > tEnter)
-				{
-					tEnter = t1;
-					enterAxis = i;
-				}
-				if (t2 < tExit)
-					tExit = t2;
-				if (tEnter > tExit)
-					return false;
-			}
-			if (enterAxis < 0 || tEnter < 0f)
+				distance = 0f;
 				return false;
-			distance = tEnter;
-			normal[enterAxis] = dir[enterAxis] > 0f ? -1f : 1f;
+			}
+			normal[enterAxis] = ray.direction[enterAxis] > 0f ? -1f : 1f;
 			return true;
 		}
 

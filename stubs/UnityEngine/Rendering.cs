@@ -153,7 +153,6 @@ namespace UnityEngine
 		}
 
 		public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
 	}
 
 	public class Texture : Object
@@ -171,17 +170,11 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderTextureFormat { ARGB32 = 0 }
+	public enum RenderTextureFormat { }
 
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active { get; set; }
-
-		public RenderTexture(int width, int height, int depth)
-		{
-			this.width = width;
-			this.height = height;
-		}
 
 		public RenderTextureFormat format { get; set; }
 	}
@@ -229,7 +222,6 @@ namespace UnityEngine
 		public bool isInitialized { get { return isActiveAndEnabled; } }
 
 		public void SetBool(string name, bool value) { _bools[name] = value; }
-		public bool GetBool(string name) { bool value; return _bools.TryGetValue(name, out value) && value; }
 
 		public void SetTrigger(string name) { _triggersSet.Add(name); }
 
@@ -257,9 +249,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		// Stand-in only: Unity makes clips from assets; a test gives the length.
-		public AudioClip(float length = 0f) { this.length = length; }
-
 		public float length { get; private set; }
 	}
 

@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.Bounds (Unity 5.x): axis-aligned bounding box.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Bounds : IEquatable<Bounds>
+	public struct Bounds
 	{
 		Vector3 _center;
 		Vector3 _extents;
@@ -44,11 +43,6 @@ namespace UnityEngine
 			_extents += new Vector3(amount, amount, amount);
 		}
 
-		public void Expand(Vector3 amount)
-		{
-			_extents += amount * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
@@ -65,28 +59,15 @@ namespace UnityEngine
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
 
-		public bool IntersectRay(Ray ray)
+		// Unity's IntersectRay(ray, out distance), also giving the axis of the face the ray enters by (Physics' hit normal).
+		internal bool IntersectRay(Ray ray, out float distance, out int enterAxis)
 		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tEnter, tExit;
-			if (Slab(ray.origin, ray.direction, out tEnter, out tExit) && tExit >= 0f)
-			{
-				distance = tEnter;
-				return true;
-			}
 			distance = 0f;
-			return false;
-		}
-
-		internal bool Slab(Vector3 origin, Vector3 direction, out float tEnter, out float tExit)
-		{
-			tEnter = float.NegativeInfinity;
-			tExit = float.PositiveInfinity;
+			enterAxis = -1;
+			float tEnter = float.NegativeInfinity;
+			float tExit = float.PositiveInfinity;
+			Vector3 origin = ray.origin;
+			Vector3 direction = ray.direction;
 			Vector3 lo = min;
 			Vector3 hi = max;
 			for (int i = 0; i < 3; i++)
@@ -108,12 +89,18 @@ namespace UnityEngine
 					t2 = t;
 				}
 				if (t1 > tEnter)
+				{
 					tEnter = t1;
+					enterAxis = i;
+				}
 				if (t2 < tExit)
 					tExit = t2;
 				if (tEnter > tExit)
 					return false;
 			}
+			if (tExit < 0f)
+				return false;
+			distance = tEnter;
 			return true;
 		}
 
@@ -122,23 +109,6 @@ namespace UnityEngine
 			Vector3 lo = min;
 			Vector3 hi = max;
 			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
-
-		public bool Equals(Bounds other) { return _center.Equals(other._center) && _extents.Equals(other._extents); }
-		public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
-		public override int GetHashCode() { return _center.GetHashCode() ^ (_extents.GetHashCode() << 2); }
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", _center, _extents);
 		}
 	}
 }

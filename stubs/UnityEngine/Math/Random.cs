@@ -21,12 +21,5 @@ namespace UnityEngine
 		{
 			return min + (max - min) * value;
 		}
-
-		public static int Range(int min, int max)
-		{
-			if (max <= min)
-				return min;
-			return _random.Next(min, max);
-		}
 	}
 }

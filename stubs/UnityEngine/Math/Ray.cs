@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Ray (Unity 5.x): origin and normalized direction.
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Ray
@@ -16,15 +14,5 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return _origin; } set { _origin = value; } }
 		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
-
-		public Vector3 GetPoint(float distance)
-		{
-			return _origin + _direction * distance;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", _origin, _direction);
-		}
 	}
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
 		Vector2 _sizeDelta = new Vector2(100f, 100f);
 		Vector2 _pivot = new Vector2(0.5f, 0.5f);
 
-		public RectTransform() { }
-
 		public Vector2 anchorMin
 		{
 			get { return _anchorMin; }
@@ -28,12 +26,6 @@ namespace UnityEngine
 			set { Vector2 p = anchoredPosition; _pivot = value; anchoredPosition = p; }
 		}
 
-		public Vector2 sizeDelta
-		{
-			get { return _sizeDelta; }
-			set { _sizeDelta = value; hasChanged = true; }
-		}
-
 		// the pivot's place relative to the point its anchors give it in the parent's rect
 		public Vector2 anchoredPosition
 		{
@@ -48,40 +40,6 @@ namespace UnityEngine
 				Vector2 r = AnchorReference();
 				Vector3 lp = localPosition;
 				localPosition = new Vector3(r.x + value.x, r.y + value.y, lp.z);
-			}
-		}
-
-		public Vector2 offsetMin
-		{
-			get
-			{
-				Vector2 a = anchoredPosition;
-				return new Vector2(a.x - _sizeDelta.x * _pivot.x, a.y - _sizeDelta.y * _pivot.y);
-			}
-			set
-			{
-				Vector2 a = anchoredPosition;
-				Vector2 current = offsetMin;
-				float dx = value.x - current.x, dy = value.y - current.y;
-				_sizeDelta = new Vector2(_sizeDelta.x - dx, _sizeDelta.y - dy);
-				anchoredPosition = new Vector2(a.x + dx * (1f - _pivot.x), a.y + dy * (1f - _pivot.y));
-			}
-		}
-
-		public Vector2 offsetMax
-		{
-			get
-			{
-				Vector2 a = anchoredPosition;
-				return new Vector2(a.x + _sizeDelta.x * (1f - _pivot.x), a.y + _sizeDelta.y * (1f - _pivot.y));
-			}
-			set
-			{
-				Vector2 a = anchoredPosition;
-				Vector2 current = offsetMax;
-				float dx = value.x - current.x, dy = value.y - current.y;
-				_sizeDelta = new Vector2(_sizeDelta.x + dx, _sizeDelta.y + dy);
-				anchoredPosition = new Vector2(a.x + dx * _pivot.x, a.y + dy * _pivot.y);
 			}
 		}
 

@@ -13,25 +13,7 @@ namespace UnityEngine.UI
 
 		public Navigation navigation { get { return _navigation; } set { _navigation = value; } }
 
-		public bool interactable
-		{
-			get { return _interactable; }
-			set
-			{
-				_interactable = value;
-				EventSystem es = EventSystem.current;
-				if (!value && es != null && es.currentSelectedGameObject == gameObject) es.SetSelectedGameObject(null);
-			}
-		}
-
 		public virtual bool IsInteractable() { return _interactable; }
-
-		public virtual void Select()
-		{
-			EventSystem es = EventSystem.current;
-			if (es == null) return;
-			es.SetSelectedGameObject(gameObject);
-		}
 
 		protected override void OnEnable()
 		{
