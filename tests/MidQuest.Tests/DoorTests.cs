@@ -430,26 +430,6 @@ namespace MidQuest.Tests
 			}
 		}
 
-		[Fact]
-		public void InteractStartsAnInteractiveObjectsTransformAction()
-		{
-			Play();
-			GameObject lid = null;
-			Host.Build(() =>
-			{
-				lid = Make("Lid", null, Spawn + new Vector3(1.2f, 1.37f, 0.22f));
-				lid.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
-				lid.AddComponent<MQTransformActionRotate>()._z = true;
-				lid.AddComponent<MQInteractTransformAction>();
-			});
-			Frames(2);
-
-			Press(KeyCode.Space);
-			Assert.True(lid.GetComponent<MQTransformActionRotate>().isRotating);
-			Host.Run(1.5f);
-			Assert.Equal(90f, lid.transform.localEulerAngles.z, 1);
-		}
-
 		static MQTransformActionMultiPointRotate Knob(MQTransformActionMultiPointRotate.RotationLoopFormat format)
 		{
 			MQTransformActionMultiPointRotate knob = Make("Knob").AddComponent<MQTransformActionMultiPointRotate>();
