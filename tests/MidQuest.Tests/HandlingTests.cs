@@ -420,13 +420,17 @@ namespace MidQuest.Tests
 		}
 
 		[Fact]
-		public void TheHeldPhoneSwaysWithLookAndBobsWhileWalking()
+		public void TheHeldPhoneSwaysWithLookAndBobsWhileWalkingButNotWhilePaused()
 		{
 			Play();
 			Transform model = MQPocketObject.instance.transform.GetChild(0);
-			model.gameObject.AddComponent<PhoneHeldMovement>();
+			PhoneHeldMovement sway = model.gameObject.AddComponent<PhoneHeldMovement>();
 			Frames(2);
 			Assert.Equal(270f, model.localEulerAngles.y, 1);
+			Press(KeyCode.Escape);
+			Assert.False(sway.enabled);
+			Press(KeyCode.Escape);
+			Assert.True(sway.enabled);
 
 			for (int i = 0; i < 10; ++i)
 			{

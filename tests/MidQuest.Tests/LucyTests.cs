@@ -234,5 +234,23 @@ namespace MidQuest.Tests
 			Assert.Equal(player.transform, head.parent);
 			Assert.InRange((head.localPosition - new Vector3(0f, 0.7f, 0f)).magnitude, 0f, 0.001f);
 		}
+
+		[Fact]
+		public void TheRightButtonCancelsAPose()
+		{
+			Play();
+			Transform head = GameObject.Find("Player/Head").transform;
+			GameObject seat = Make("Seat", null, MQPlayer.instance.transform.position + new Vector3(1f, 0.2f, 0f));
+			MQPlayerPose pose = seat.AddComponent<MQPlayerPose>();
+			pose._poseTransform = Make("Pose", seat.transform, seat.transform.position + new Vector3(0f, 0.5f, 0f)).transform;
+			pose._poseExitTransform = Make("Exit", seat.transform, MQPlayer.instance.transform.position).transform;
+			Frames(1);
+			pose.activeState = PlayerPoseState.Posing;
+			Host.Run(1.1f);
+
+			Press(KeyCode.Mouse1);
+			Assert.Equal(PlayerPoseState.NotPosing, pose.activeState);
+			Assert.Equal(MQPlayer.instance.transform, head.parent);
+		}
 	}
 }

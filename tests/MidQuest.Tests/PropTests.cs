@@ -647,7 +647,7 @@ namespace MidQuest.Tests
 		}
 
 		[Fact]
-		public void TheCameraBookmarkerTakesOverFromTheMainCameraWithoutTheGUIAndGivesItBack()
+		public void TheCameraBookmarkerTakesOverFromTheMainCameraWithoutTheGUIAndGivesItBackToPlay()
 		{
 			Play();
 			Camera main = Camera.main;
@@ -664,6 +664,12 @@ namespace MidQuest.Tests
 			Assert.True(main.enabled);
 			Assert.False(cut.enabled);
 			Assert.True(hud.activeSelf);
+
+			Vector3 start = MQPlayer.instance.transform.position;
+			Input.Hold(KeyCode.W, true);
+			Host.Run(0.5f);
+			Input.Hold(KeyCode.W, false);
+			Assert.True((MQPlayer.instance.transform.position - start).magnitude > 0.5f);
 		}
 
 		[Fact]

@@ -30,7 +30,7 @@ namespace MidQuest.Tests
 			RunUntil(() => Menu == "MainMenu");
 
 			Assert.Equal("Initialising game state...", loading.text);
-			Assert.Equal(new object[] { MQGameManager.Event.Loading, MQGameManager.Event.HouseLoaded, MQGameManager.Event.Loaded }, listener.heard);
+			Assert.Equal(new object[] { MQGameManager.Event.Paused, MQGameManager.Event.Loading, MQGameManager.Event.HouseLoaded, MQGameManager.Event.Loaded, MQGameManager.Event.Paused }, listener.heard);
 			Assert.Equal(15, Object.FindObjectsOfType<MQZone>().Count(z => z.activeState == MQZoneManager.TimePeriod.ModernDay));
 			Frames(1);
 			Assert.Equal("Version demo " + GameScene.VersionNumber, GameObject.Find("Main Menu/versionLabel").GetComponent<Text>().text);
@@ -57,6 +57,20 @@ namespace MidQuest.Tests
 			RunUntil(() => listener.heard.Count > 0);
 			Assert.Null(Menu);
 			Assert.True(game.GetStoryScene("Demo").HasLoaded());
+		}
+
+		[Fact]
+		public void StartingTheGamePutsThePlayerAtTheHallwaysSpawn()
+		{
+			MQGameManager game = Boot(MQGameManager.Mode.Game);
+			Transform spawn = MQZoneManager.instance.GetZoneComponent(MQZoneManager.Zone.F1_Hallway)._playerSpawn;
+			spawn.position = new Vector3(-14f, 5.4f, -7f);
+			spawn.localEulerAngles = new Vector3(0f, 180f, 0f);
+
+			game.StartGame();
+			RunUntil(() => game.uiManager.currentMenuID == null);
+			Assert.Equal(spawn.position, MQPlayer.instance.transform.position);
+			Assert.Equal(spawn.localEulerAngles, MQPlayer.instance.head.transform.localEulerAngles);
 		}
 
 		[Fact]

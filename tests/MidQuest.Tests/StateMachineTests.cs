@@ -27,22 +27,23 @@ namespace MidQuest.Tests
 		}
 
 		[Fact]
-		public void CameraShakeMovesTheMainCameraThenCalmsDown()
+		public void CameraShakeMovesTheMainCameraForItsDurationThenRests()
 		{
 			GameObject eyes = Make("Eyes", null, new Vector3(1f, 2f, 3f));
 			eyes.tag = "MainCamera";
 			eyes.AddComponent<Camera>();
 			CameraProbe probe = eyes.AddComponent<CameraProbe>();
 			MQCameraShake shake = Make("Shaker").AddComponent<MQCameraShake>();
-			shake._calmTime = 0.5f;
+			shake._duration = 3f;
 			Frames(1);
 
 			shake.activeState = CameraShake.On;
-			Frames(3);
+			Host.Run(2.9f);
 			Assert.Contains(probe.seen, p => (p - new Vector3(1f, 2f, 3f)).magnitude > 0.001f);
-			Assert.Equal(CameraShake.Off, shake.activeState);
+			Assert.Equal(CameraShake.On, shake.activeState);
 
-			Host.Run(1f);
+			Host.Run(0.2f);
+			Assert.Equal(CameraShake.Off, shake.activeState);
 			probe.seen.Clear();
 			Frames(2);
 			Assert.All(probe.seen, p => Assert.Equal(new Vector3(1f, 2f, 3f), p));

@@ -145,6 +145,7 @@ public class MQGameManager : MonoBehaviour
         }
 
         Time.timeScale = _gamePaused ? 0 : 1;
+        _eventManager.NotifyObserversOfEvent (_gamePaused ? Event.Paused : Event.Resumed);
     }
 
     public void QuitGame()
@@ -156,7 +157,7 @@ public class MQGameManager : MonoBehaviour
 
     public void EnableEntireGUI(bool enable)
     {
-        PauseGame (true);
+        PauseGame (!enable);
         _uiManager.HideMenuGUI (!enable);
     }
 
@@ -377,6 +378,8 @@ public class MQGameManager : MonoBehaviour
 				_selectedStoryScene = null;
 			}
 		}
+
+		InitGameState ();
 
 		if (_gameMode == Mode.Demo || _gameMode == Mode.Game)
 		{

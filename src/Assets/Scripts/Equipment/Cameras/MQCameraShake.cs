@@ -107,9 +107,9 @@ public class MQCameraShake : TTStateMachineBehaviour<CameraShake>
 			if(!indefinite && _elapsedTime >= _duration)
 			{
 				_shaking = false;
+				activeState = CameraShake.Off;
 			}
 
-			activeState = CameraShake.Off;
 			yield return null;
 		}
 

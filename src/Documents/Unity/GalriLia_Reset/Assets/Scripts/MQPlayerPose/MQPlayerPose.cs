@@ -41,6 +41,7 @@ public class MQPlayerPose : TTStateMachineBehaviour<PlayerPoseState>
 		}
 	
 		_playerPose									= this;
+		TTInputManager.Register ( "Cancel", Cancel );
 
 		_head.transform.parent						= null;
 
@@ -84,6 +85,7 @@ public class MQPlayerPose : TTStateMachineBehaviour<PlayerPoseState>
 		Debug.Log ( "exit pose" );
 
 		_playerPose											= null;
+		TTInputManager.Remove ( "Cancel", Cancel );
 		_controller.transform.rotation						= Quaternion.Euler ( _controller.transform.rotation.eulerAngles - _poseTransform.rotation.eulerAngles );
 		_head.transform.SetParent							( _player.transform, true );
 
