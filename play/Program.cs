@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 namespace MidQuest.Play
 {
 	// The start: does the host's part (loads the game scene, runs frames in real time), prints each Debug line
-	// and each menu change, and presses one key for each key name read from standard input.
+	// and each menu change, and holds down one key for each key name read from standard input.
 	// Usage: dotnet run --project play [Demo|Sandbox|Game|Story]
 	public static class Program
 	{
@@ -40,6 +40,7 @@ namespace MidQuest.Play
 			Stopwatch clock = Stopwatch.StartNew();
 			string menu = null;
 			float nextKey = 0f;
+			KeyCode? held = null;
 			float endAt = float.MaxValue;
 			while (!Host.quitRequested && Time.unscaledTime < endAt)
 			{
@@ -53,12 +54,21 @@ namespace MidQuest.Play
 					Console.WriteLine("Menu: " + (menu ?? "(none)"));
 				}
 
-				// keys wait until the game has loaded, then come one at a time
+				// keys wait until the game has loaded, then come one at a time, each held until the next one's turn
 				string keyName;
-				if (game != null && game.HasGameLoaded() && Time.unscaledTime >= nextKey && lines.TryTake(out keyName))
+				if (held != null && Time.unscaledTime >= nextKey)
+				{
+					Input.Hold(held.Value, false);
+					held = null;
+				}
+				else if (game != null && game.HasGameLoaded() && Time.unscaledTime >= nextKey && lines.TryTake(out keyName))
 				{
 					KeyCode key;
-					if (keyName.Length > 0 && Enum.TryParse(keyName, true, out key)) Input.Press(key);
+					if (keyName.Length > 0 && Enum.TryParse(keyName, true, out key))
+					{
+						Input.Hold(key, true);
+						held = key;
+					}
 					else if (keyName.Length > 0) Console.WriteLine("Unknown key '" + keyName + "'");
 					nextKey = Time.unscaledTime + KeyInterval;
 				}

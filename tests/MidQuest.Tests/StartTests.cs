@@ -60,9 +60,9 @@ namespace MidQuest.Tests
 		}
 
 		[Fact]
-		public void StartingTheGamePutsThePlayerAtTheHallwaysSpawn()
+		public void StartingAStoryLoadsItAndPutsThePlayerAtTheHallwaysSpawn()
 		{
-			MQGameManager game = Boot(MQGameManager.Mode.Game);
+			MQGameManager game = Boot(MQGameManager.Mode.Story);
 			Transform spawn = MQZoneManager.instance.GetZoneComponent(MQZoneManager.Zone.F1_Hallway)._playerSpawn;
 			spawn.position = new Vector3(-14f, 5.4f, -7f);
 			spawn.localEulerAngles = new Vector3(0f, 180f, 0f);
@@ -71,10 +71,12 @@ namespace MidQuest.Tests
 			RunUntil(() => game.uiManager.currentMenuID == null);
 			Assert.Equal(spawn.position, MQPlayer.instance.transform.position);
 			Assert.Equal(spawn.localEulerAngles, MQPlayer.instance.head.transform.localEulerAngles);
+			Assert.Contains("Log: Loading Story Scene", Host.log);
+			Assert.True(game.GetStoryScene("MovingIn").HasLoaded());
 		}
 
 		[Fact]
-		public void InASandboxTheScreenClearsAndThePlayerWalksAndUsesTheTorch()
+		public void InASandboxTheScreenClearsAndThePlayerWalksUsesTheTorchAndCrouches()
 		{
 			MQGameManager game = Play();
 			Transform player = MQPlayer.instance.transform;
@@ -99,6 +101,14 @@ namespace MidQuest.Tests
 			Press(KeyCode.F);
 			Assert.Equal(PocketObjectState.Held, phone.activeState);
 			Assert.True(phone._light.activeSelf);
+
+			Transform head = MQPlayer.instance.head.transform;
+			Press(KeyCode.C);
+			Host.Run(1f);
+			Assert.Equal(0.35f, head.localPosition.y, 1);
+			Press(KeyCode.C);
+			Host.Run(1f);
+			Assert.Equal(0.7f, head.localPosition.y, 1);
 		}
 
 		[Fact]
