@@ -205,6 +205,19 @@ namespace MidQuest.Tests
 			RunUntil(() => MQGameManager.instance.uiManager.currentMenuID == "MainMenu");
 		}
 
+		// A seat beside the player, its pose half a metre above it and its exit where the player stands; the player sits down.
+		static MQPlayerPose Seat()
+		{
+			Vector3 at = MQPlayer.instance.transform.position;
+			GameObject seat = Make("Seat", null, at + new Vector3(1f, 0.2f, 0f));
+			MQPlayerPose pose = seat.AddComponent<MQPlayerPose>();
+			pose._poseTransform = Make("Pose", seat.transform, seat.transform.position + new Vector3(0f, 0.5f, 0f)).transform;
+			pose._poseExitTransform = Make("Exit", seat.transform, at).transform;
+			Frames(1);
+			pose.activeState = PlayerPoseState.Posing;
+			return pose;
+		}
+
 		[Fact]
 		public void APoseMovesTheHeadTakesControlAndWalkingAwayFromTheExitEndsIt()
 		{
@@ -212,13 +225,7 @@ namespace MidQuest.Tests
 			GameObject player = MQPlayer.instance.gameObject;
 			Transform head = GameObject.Find("Player/Head").transform;
 			TTMoveScript move = player.GetComponentInChildren<TTMoveScript>();
-			GameObject seat = Make("Seat", null, player.transform.position + new Vector3(1f, 0.2f, 0f));
-			MQPlayerPose pose = seat.AddComponent<MQPlayerPose>();
-			pose._poseTransform = Make("Pose", seat.transform, seat.transform.position + new Vector3(0f, 0.5f, 0f)).transform;
-			pose._poseExitTransform = Make("Exit", seat.transform, player.transform.position).transform;
-			Frames(1);
-
-			pose.activeState = PlayerPoseState.Posing;
+			MQPlayerPose pose = Seat();
 			Host.Run(0.5f);
 			Assert.Null(head.parent);
 			Assert.False(move.playerControlEnabled);
@@ -240,12 +247,7 @@ namespace MidQuest.Tests
 		{
 			Play();
 			Transform head = GameObject.Find("Player/Head").transform;
-			GameObject seat = Make("Seat", null, MQPlayer.instance.transform.position + new Vector3(1f, 0.2f, 0f));
-			MQPlayerPose pose = seat.AddComponent<MQPlayerPose>();
-			pose._poseTransform = Make("Pose", seat.transform, seat.transform.position + new Vector3(0f, 0.5f, 0f)).transform;
-			pose._poseExitTransform = Make("Exit", seat.transform, MQPlayer.instance.transform.position).transform;
-			Frames(1);
-			pose.activeState = PlayerPoseState.Posing;
+			MQPlayerPose pose = Seat();
 			Host.Run(1.1f);
 
 			Press(KeyCode.Mouse1);
