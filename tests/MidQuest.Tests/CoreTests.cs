@@ -86,6 +86,12 @@ namespace MidQuest.Tests
 			RunUntil(() => !livingRoom.isLoading);
 			Assert.True(objects58.activeSelf);
 			Assert.False(GameObject.Find("House - 1F Living Room").transform.Find("Objects15").gameObject.activeSelf);
+
+			// a zone with no room of its own is done loading at once
+			MQZone entrance = Make("Entrance Hall").AddComponent<MQZone>();
+			entrance._zone = MQZoneManager.Zone.GF_EntranceHall;
+			entrance.activeState = MQZoneManager.TimePeriod.Past1958;
+			RunUntil(() => !entrance.isLoading, 1f);
 		}
 
 		[Fact]

@@ -45,6 +45,10 @@ namespace MidQuest.Tests
 			Assert.Equal(MQLucyState.Watching, lucy.activeState);
 			Assert.InRange(Vector3.Angle(head.transform.forward, Eyes.position - head.transform.position), 0f, 1f);
 			Assert.Equal(PlayerFaintState.Conscious, MQPlayerFaint.instance.activeState);
+			// a look at something with nothing to see does not blind her to the player
+			MQLineOfSight sight = head.GetComponent<MQLineOfSight>();
+			Assert.False(sight.CanSee(Make("Mark")));
+			Assert.True(sight.CanSee(MQPlayer.instance.gameObject));
 
 			Host.Run(1.5f);
 			Assert.Equal(PlayerFaintState.Fainting, MQPlayerFaint.instance.activeState);

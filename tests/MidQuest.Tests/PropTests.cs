@@ -629,6 +629,15 @@ namespace MidQuest.Tests
 			time.StopTime();
 			Host.Run(1f);
 			Assert.Equal("Day 1, 06:30:00", MQGlobalTime.GlobalTime.ToString());
+
+			// the days count on past the 31st, and a skip may aim beyond it
+			time.SetTime(new MQTime { Day = 31, Hour = 23, Minute = 59 });
+			time.ResumeTime();
+			Host.Run(1f);
+			Assert.StartsWith("Day 32, 00:0", MQGlobalTime.GlobalTime.ToString());
+			time.SkipToTime(new MQTime { Day = 40, Hour = 6 }, true, 1000000f);
+			RunUntil(() => listener.heard.Count == 2);
+			Assert.Equal("Day 40, 06:00:00", MQGlobalTime.GlobalTime.ToString());
 		}
 
 		[Fact]

@@ -124,6 +124,13 @@ namespace MidQuest.Tests
 			camera.transform.rotation = Quaternion.identity;
 			Frames(3);
 			Assert.Equal(OnScreenState.IsOnScreen, onScreen.activeState);
+			// just off the edge: a safe zone below one counts it as on screen
+			camera.transform.rotation = Quaternion.Euler(0f, 65f, 0f);
+			Frames(3);
+			Assert.Equal(OnScreenState.IsOffScreen, onScreen.activeState);
+			onScreen._safeZone = 0.5f;
+			Frames(3);
+			Assert.Equal(OnScreenState.IsOnScreen, onScreen.activeState);
 		}
 
 		[Fact]
@@ -151,6 +158,14 @@ namespace MidQuest.Tests
 			Assert.Equal(Vector3.one * 2f, chair.transform.localScale);
 			Assert.Equal(VisibilityState.Visible, visibility.activeState);
 			Assert.Equal(0, chair.layer);
+
+			// a second move while the first has hidden the chair still shows it again after
+			visibility._changesAreUnseen = false;
+			mover.Move(start, Quaternion.identity, Vector3.one);
+			mover.Move(target, Quaternion.identity, Vector3.one);
+			Frames(3);
+			Assert.Equal(target, chair.transform.position);
+			Assert.Equal(VisibilityState.Visible, visibility.activeState);
 		}
 
 		[Fact]

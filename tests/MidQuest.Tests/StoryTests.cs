@@ -254,13 +254,15 @@ namespace MidQuest.Tests
 			Frames(1);
 			MQSBFrame first = Frame();
 			MQSBFrame second = Frame();
-			GameObject[] recorded = { vase, lamp.gameObject, rose.gameObject };
+			GameObject rug = Make("Rug");
+			GameObject[] recorded = { vase, lamp.gameObject, rose.gameObject, rug };
 			foreach (GameObject go in recorded) first.SnapshotObject(go, null, false);
 			vase.transform.SetParent(table.transform, false);
 			vase.transform.localPosition = new Vector3(0f, 2f, 0f);
 			vase.SetActive(false);
 			lamp.activeState = LightState.On;
 			rose._animationName = "Sitting";
+			rug.transform.position = new Vector3(0f, 0f, 2f);
 			foreach (GameObject go in recorded) second.SnapshotObject(go, first, false);
 			second._startOfFrameEvent.Add(new MQSBFrame.FrameEvent { comp = script, method = "Called" });
 
@@ -269,6 +271,7 @@ namespace MidQuest.Tests
 			Assert.Equal(new Vector3(1f, 1f, 0f), vase.transform.position);
 			Assert.True(vase.activeSelf);
 			Assert.Equal(LightState.Off, lamp.activeState);
+			Assert.Equal(Vector3.zero, rug.transform.position);
 			Assert.Empty(script.frames);
 
 			story.NextFrame();
@@ -278,6 +281,7 @@ namespace MidQuest.Tests
 			Assert.False(vase.activeSelf);
 			Assert.Equal(LightState.On, lamp.activeState);
 			Assert.Equal("Sitting", animator.currentStateName);
+			Assert.Equal(new Vector3(0f, 0f, 2f), rug.transform.position);
 			Assert.Equal(new[] { 1 }, script.frames);
 		}
 

@@ -130,6 +130,7 @@ namespace MidQuest.Tests
 			Play();
 			GameObject watched = null;
 			MQStateTriggered all = null, any = null;
+			MQStateTriggerObserver anyObserver = null;
 			Host.Build(() =>
 			{
 				watched = Make("Watched");
@@ -144,6 +145,7 @@ namespace MidQuest.Tests
 					observer._observeLogic = target == all ? MQStateTriggerObserverLogic.TriggerWhenAllMatch : MQStateTriggerObserverLogic.TriggerWhenAnyMatch;
 					Set(observer, "_observeStatesKeys", new List<string> { typeof(MQStateTriggered).ToString(), typeof(MQStateLockChecked).ToString() });
 					Set(observer, "_observeStatesValues", new List<int> { (int)TriggeredState.Triggered, (int)LockCheckedState.Checked });
+					if (target == any) anyObserver = observer;
 				}
 			});
 			Frames(2);
@@ -153,6 +155,15 @@ namespace MidQuest.Tests
 			Assert.Equal(TriggeredState.NotTriggered, all.activeState);
 			watched.GetComponent<MQStateLockChecked>().activeState = LockCheckedState.Checked;
 			Assert.Equal(TriggeredState.Triggered, all.activeState);
+
+			// set during play: an observed machine takes its new state and a new machine is observed
+			MQStateTriggered other = Make("Other").AddComponent<MQStateTriggered>();
+			anyObserver.SetObserveTrigger(watched.GetComponent<MQStateTriggered>(), (int)TriggeredState.NotTriggered);
+			anyObserver.SetObserveTrigger(watched.GetComponent<MQStateLockChecked>(), -1);
+			anyObserver.SetObserveTrigger(other, (int)TriggeredState.Triggered);
+			any.activeState = TriggeredState.NotTriggered;
+			other.activeState = TriggeredState.Triggered;
+			Assert.Equal(TriggeredState.Triggered, any.activeState);
 		}
 
 		[Fact]
@@ -160,6 +171,7 @@ namespace MidQuest.Tests
 		{
 			Play();
 			MQStateTriggered target = null;
+			MQStateTriggerParent trigger = null;
 			GameObject book = null, shelf = null, table = null;
 			Host.Build(() =>
 			{
@@ -167,12 +179,24 @@ namespace MidQuest.Tests
 				shelf = Make("Shelf");
 				table = Make("Table");
 				book = Make("Book");
-				Trigger<MQStateTriggerParent>(book, target, TriggeredState.Triggered)._parent = shelf.transform;
+				trigger = Trigger<MQStateTriggerParent>(book, target, TriggeredState.Triggered);
+				trigger._parent = shelf.transform;
 			});
 			Frames(1);
 
 			book.transform.SetParent(table.transform);
 			Assert.Equal(TriggeredState.NotTriggered, target.activeState);
+			book.transform.SetParent(shelf.transform);
+			Assert.Equal(TriggeredState.Triggered, target.activeState);
+
+			// set during play: a new state for a loaded target replaces it, and no state removes it
+			trigger.SetTriggerTarget(target, (int)TriggeredState.NotTriggered);
+			book.transform.SetParent(table.transform);
+			book.transform.SetParent(shelf.transform);
+			Assert.Equal(TriggeredState.NotTriggered, target.activeState);
+			trigger.SetTriggerTarget(target);
+			target.activeState = TriggeredState.Triggered;
+			book.transform.SetParent(table.transform);
 			book.transform.SetParent(shelf.transform);
 			Assert.Equal(TriggeredState.Triggered, target.activeState);
 		}
@@ -208,10 +232,12 @@ namespace MidQuest.Tests
 		{
 			Play();
 			MQStateTriggered target = null;
+			MQStateTriggerZone trigger = null;
 			Host.Build(() =>
 			{
 				target = Make("Target").AddComponent<MQStateTriggered>();
-				Trigger<MQStateTriggerZone>(Make("Living Room Trigger"), target, TriggeredState.Triggered, (int)TriggeredState.NotTriggered)._zone = MQZoneManager.Zone.F1_LivingRoom;
+				trigger = Trigger<MQStateTriggerZone>(Make("Living Room Trigger"), target, TriggeredState.Triggered, (int)TriggeredState.NotTriggered);
+				trigger._zone = MQZoneManager.Zone.F1_LivingRoom;
 			});
 			Frames(1);
 			Transform player = MQPlayer.instance.transform;
@@ -222,6 +248,18 @@ namespace MidQuest.Tests
 			player.position -= new Vector3(10f, 0f, 0f);
 			RunUntil(() => MQZoneManager.instance.currentZone == MQZoneManager.Zone.F1_Hallway, 2f);
 			Assert.Equal(TriggeredState.Triggered, target.activeState);
+
+			// a disabled trigger does not fire; enabled again, it does
+			trigger.enabled = false;
+			player.position += new Vector3(10f, 0f, 0f);
+			RunUntil(() => MQZoneManager.instance.currentZone == MQZoneManager.Zone.F1_LivingRoom, 2f);
+			Assert.Equal(TriggeredState.Triggered, target.activeState);
+			trigger.enabled = true;
+			player.position -= new Vector3(10f, 0f, 0f);
+			RunUntil(() => MQZoneManager.instance.currentZone == MQZoneManager.Zone.F1_Hallway, 2f);
+			player.position += new Vector3(10f, 0f, 0f);
+			RunUntil(() => MQZoneManager.instance.currentZone == MQZoneManager.Zone.F1_LivingRoom, 2f);
+			Assert.Equal(TriggeredState.NotTriggered, target.activeState);
 		}
 	}
 }

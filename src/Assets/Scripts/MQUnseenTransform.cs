@@ -68,6 +68,7 @@ public class MQUnseenTransform : MQUnseenStateBehaviour<MQUnseenTransformState>,
         if (_runningRoutine != null)
         {
             StopCoroutine(_runningRoutine);
+            _visibilityComponent.activeState = _restoreVisiblity;
         }
 
         if (!gameObject.activeInHierarchy || 

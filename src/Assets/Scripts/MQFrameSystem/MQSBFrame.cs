@@ -70,7 +70,7 @@ public class MQSBFrame
             {
                 GameObject diffObj = _diffListObjects[i];
 
-                if (IsObjectProxyClone(diffObj))
+                if (diffObj != null && IsObjectProxyClone(diffObj))
                 {
                     MQSBProxyObject proxScript = diffObj.transform.parent.GetComponent<MQSBProxyObject>();
                     MQItem itemRef = MQInventory.instance.GetItemByKey(proxScript._itemKey);
@@ -135,7 +135,7 @@ public class MQSBFrame
         //add it into the list, but make sure it's added after the proxy holder object! else we'll lose the position, status, parent, etc.
         if (diffIndex == -1 && changed != MQSBFrameData.Changed.None)
         {
-            int proxyHolderDiffIndex = _diffListObjects.IndexOf(obj.transform.parent.gameObject);
+            int proxyHolderDiffIndex = obj.transform.parent != null ? _diffListObjects.IndexOf(obj.transform.parent.gameObject) : -1;
             if (proxyHolderDiffIndex == -1)
             {
                 _diffListObjects.Add(obj);

@@ -124,7 +124,7 @@ public class MQSBFrameController : MonoBehaviour
 
     public void InsertFrame()
     {
-        if (_currentFrame == 0)
+        if (_currentFrame <= 0)
         {
             Debug.LogWarning("Cannot currently insert on Frame 0");
             return;

@@ -23,7 +23,7 @@ public struct MQTime
 
 	public void Set(DateTime time)
 	{
-		Day = time.Day;
+		Day = (time - DateTime.MinValue).Days + 1;
 		Hour = time.Hour;
 		Minute = time.Minute;
 		Second = time.Second;
@@ -46,7 +46,7 @@ public struct MQTime
 			Day = 1;
 		}
 
-		return new DateTime(1, 1, Day, Hour, Minute, Second, Millisecond);
+		return new DateTime(1, 1, 1, Hour, Minute, Second, Millisecond).AddDays(Day - 1);
 	}
 
 	public override string ToString()

@@ -259,6 +259,8 @@ public class MQZone : TTStateMachineBehaviour<MQZoneManager.TimePeriod> {
 	private IEnumerator LoadSceneForTimePeriod(MQZoneManager.TimePeriod timePeriod) {
 		TTSubScene wantSubScene = GetSubScene();
 		if(wantSubScene == null) {
+			_loading = false;
+			_loadingEventManager.NotifyObserversOfEvent(this);
 			yield break;
 		}
 		if(!wantSubScene.HasLoaded()) {

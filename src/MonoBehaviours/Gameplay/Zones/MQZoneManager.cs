@@ -142,7 +142,9 @@ public class MQZoneManager : MonoBehaviour {
 	}
 
 	public MQZone GetZoneComponent(Zone zone) {
-		return _zones[zone];
+		MQZone zoneComponent;
+		_zones.TryGetValue(zone, out zoneComponent);
+		return zoneComponent;
 	}
 	
 	public MQZone GetCurrentZoneComponent() {

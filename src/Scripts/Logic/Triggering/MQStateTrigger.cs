@@ -178,7 +178,14 @@ public class MQStateTrigger : MonoBehaviour
         if(Application.isPlaying)
         {
             StateTrigger trigger = new StateTrigger(triggerTarget, stateValue, toggleState);
-            _triggerToStates.Add(triggerTarget, trigger);
+            if(stateValue < 0)
+            {
+                _triggerToStates.Remove(triggerTarget);
+            }
+            else
+            {
+                _triggerToStates[triggerTarget] = trigger;
+            }
         }
         else
         {
@@ -269,6 +276,10 @@ public class MQStateTrigger : MonoBehaviour
     {
         TTStateMachineBehaviour[] triggerableBehaviours = _targetObject.GetComponents<TTStateMachineBehaviour>();
 
+        while(_triggerToStatesToggleValues.Count < _triggerToStatesKeys.Count)
+        {
+            _triggerToStatesToggleValues.Add(-1);
+        }
         List<int> removeList = new List<int>();
         for(int i = 0; i < _triggerToStatesKeys.Count; i++)
         {

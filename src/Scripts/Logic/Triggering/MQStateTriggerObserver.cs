@@ -113,7 +113,15 @@ public class MQStateTriggerObserver : MQStateTrigger
         if(Application.isPlaying)
         {
             StateTrigger trigger = new StateTrigger(observeTrigger, stateValue, 0);
-            _observeStates.Add(observeTrigger, trigger);
+            if(stateValue < 0)
+            {
+                _observeStates.Remove(observeTrigger);
+            }
+            else
+            {
+                _observeStates[observeTrigger] = trigger;
+                observeTrigger.RegisterAllObserver(OnStateChanged, true);
+            }
         }
         else
         {

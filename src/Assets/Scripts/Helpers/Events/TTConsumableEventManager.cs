@@ -26,7 +26,7 @@ public class TTConsumableEventManager<EVENT_TYPE> : TTBaseEventManager<EVENT_TYP
 			
 			// Remove delegate after invoking if we're not persistent
 			if(!info.persist)
-				eventObs.RemoveDelegate(info.func);
+				RemoveObserver(eventVal, info.func);
 			
 			if(success)
 				break;

@@ -33,7 +33,7 @@ public class TTEventManager<EVENT_TYPE> : TTBaseEventManager<EVENT_TYPE, System.
 
 			// Remove delegate after invoking if we're not persistent
 			if(!info.persist)
-				eventObs.RemoveDelegate(info.func);
+				RemoveObserver(eventVal, info.func);
 		}
 	}
 }

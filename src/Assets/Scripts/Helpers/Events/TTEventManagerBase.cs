@@ -228,7 +228,7 @@ public abstract class TTBaseEventManager<EVENT_TYPE, DELEGATE_TYPE>
 		{
 			Delegate del = (Delegate)(object)func;
 			var target = del.Target;
-			Type ty = target.GetType();
+			Type ty = target != null ? target.GetType() : typeof(object);
 			
 			// If it's a Mono Behavior, get the gameobject reference
 			if(ty.IsSubclassOf(typeof(MonoBehaviour)))

@@ -33,7 +33,7 @@ public class TTEventManagerObject<EVENT_TYPE, OBJECT_TYPE> : TTBaseEventManager<
 			
 			// Remove delegate after invoking if we're not persistent
 			if(!info.persist)
-				eventObs.RemoveDelegate(info.func);
+				RemoveObserver(eventVal, info.func);
 		}
 	}
 }

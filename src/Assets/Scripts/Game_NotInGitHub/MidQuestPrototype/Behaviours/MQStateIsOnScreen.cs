@@ -4,7 +4,7 @@ using UnityEngine;
 public class MQStateIsOnScreen : MQUnseenStateBehaviour<OnScreenState>
 {
 	/// <summary>
-	/// If an object is within the specified percentage (measured in terms of the camera's field of view) off-screen, it will be treated as if it is on screen.
+	/// The camera's field of view is divided by this for the test: an object slightly off-screen, within that wider view, will be treated as if it is on screen (1 widens nothing).
 	/// </summary>
 	[Range(0.01f, 1.0f)]
 	public float _safeZone = 1f;
@@ -20,7 +20,7 @@ public class MQStateIsOnScreen : MQUnseenStateBehaviour<OnScreenState>
 		}
 
 		float origFOV = _camera.fieldOfView;
-		_camera.fieldOfView = origFOV * _safeZone;
+		_camera.fieldOfView = origFOV / _safeZone;
 
 		bool isVisible = _isOnScreen;
 		try

@@ -39,14 +39,14 @@ public class MQLineOfSight : MonoBehaviour {
 
 		//! Validate target before continuing
 		//--------------------------------------------
-		if(_target) {
-			Renderer r = _target.GetComponent<Renderer>();
-			if(!r || (r && (!r.enabled || _target.transform.GetRenderBounds(includeChildBounds).size == Vector3.zero))) {
+		if(obj) {
+			Renderer r = obj.GetComponent<Renderer>();
+			if(!r || (r && (!r.enabled || obj.transform.GetRenderBounds(includeChildBounds).size == Vector3.zero))) {
 				noRenderer = true;
 			}
 			
-			Collider col = _target.GetComponent<Collider>();
-			if(!col || (col && (!col.enabled || _target.transform.GetColliderBounds(includeChildBounds).size == Vector3.zero))) {
+			Collider col = obj.GetComponent<Collider>();
+			if(!col || (col && (!col.enabled || obj.transform.GetColliderBounds(includeChildBounds).size == Vector3.zero))) {
 				noCollider = true;
 			}
 

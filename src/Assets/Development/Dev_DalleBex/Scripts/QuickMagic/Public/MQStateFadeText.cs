@@ -17,11 +17,13 @@ public class MQStateFadeText : TTStateMachineBehaviour<TextFade> {
 
 	void FadeIn_EnterState()
 	{
+        StopAllCoroutines();
         StartCoroutine(FadeIn());
 	}
 
 	void FadeOut_EnterState()
 	{
+        StopAllCoroutines();
         StartCoroutine(FadeOut());
 	}
 
