@@ -33,12 +33,12 @@ public class PhoneHeldMovement : MonoBehaviour {
 		_moveVal.y = Mathf.Clamp (_moveVal.y, -50, 50);
 		
 		//bring it back to zero if there is no input along an axis
-		if (!Mathf.Approximately (moveVal.y, 0))
+		if (!Mathf.Approximately (moveVal.x, 0))
 			_moveVal.x *= 0.99f;
 		else
 			_moveVal.x *= 0.75f;
 		
-		if (!Mathf.Approximately (moveVal.x, 0))
+		if (!Mathf.Approximately (moveVal.y, 0))
 			_moveVal.y *= 0.99f;
 		else
 			_moveVal.y *= 0.75f;

@@ -223,7 +223,7 @@ public class MQControls : PlayerActionSet
         _inputCancel.AddDefaultBinding(InputControlType.Action2);
 
         _inputInspect.AddDefaultBinding(Key.I);
-        _inputInspect.AddDefaultBinding(InputControlType.Action4);
+        _inputInspect.AddDefaultBinding(InputControlType.Action3);
 
         _inputTorch.AddDefaultBinding(Key.F);
         _inputTorch.AddDefaultBinding(Mouse.MiddleButton);

@@ -19,6 +19,7 @@ namespace InControl
 		RightTrigger,
 		Action1,
 		Action2,
+		Action3,
 		Action4,
 		Back,
 		Start,

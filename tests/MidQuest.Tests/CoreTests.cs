@@ -103,6 +103,11 @@ namespace MidQuest.Tests
 			Assert.Equal(item, MQInventory.instance.GetItem(MQCommonItems.Characters.Lucy));
 			Assert.Equal(item, MQInventory.instance.GetItemByKey("Common+Characters.Lucy"));
 			Assert.Null(MQInventory.instance.GetItem(MQCommonItems.Characters.Rose));
+
+			// registered again (as OnValidate does) after its index changed
+			Set(item, "_index", (int)MQCommonItems.Characters.Rose);
+			item.RegisterItem();
+			Assert.Equal(item, MQInventory.instance.GetItem(MQCommonItems.Characters.Rose));
 		}
 
 		[Fact]

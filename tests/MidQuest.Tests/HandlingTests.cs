@@ -240,6 +240,20 @@ namespace MidQuest.Tests
 			Assert.True(TTMoveScript.instance.enabled);
 
 			vase.gameObject.SetActive(false);
+			MQPickupableBehaviour cup = null;
+			Host.Build(() => { cup = Pickup("Cup", start, true); cup._autoDrop = true; });
+			Frames(2);
+			Press(KeyCode.Space);
+			Host.Run(1f);
+			Press(KeyCode.Space);
+			Host.Run(1f);
+			Press(KeyCode.Mouse1);
+			Host.Run(1f);
+			Assert.Equal(PickUpState.Placed, cup.activeState);
+			Assert.Null(cup.transform.parent);
+			Assert.True((cup.transform.position - start).magnitude < 0.01f);
+
+			cup.gameObject.SetActive(false);
 			Host.Build(() => { key = Pickup("Key", start, true); key._keepObject = true; });
 			Frames(2);
 			Press(KeyCode.Space);
@@ -267,9 +281,11 @@ namespace MidQuest.Tests
 				tray = Box("Tray", Ahead(2.3f), 0.4f).AddComponent<MQReceivableBehaviour>();
 				slot = Make("Slot", tray.transform, new Vector3(0f, 0.3f, 0f));
 				slot.transform.localEulerAngles = new Vector3(0f, 0f, 20f);
-				tray._acceptableObjects = new[] { cup.gameObject };
+				GameObject full = Make("Full Slot", tray.transform);
+				Make("Saucer", full.transform);
+				tray._objectLimit = 1;
 				tray._placementType = PlacementType.PlaceExactly;
-				tray._targetPlacementLocations = new[] { slot };
+				tray._targetPlacementLocations = new[] { full, slot };
 				tray._localRotation = false;
 				tray._setOffset = true;
 				tray._targetOffset = new Vector3(0f, 0.1f, 0f);
@@ -298,8 +314,9 @@ namespace MidQuest.Tests
 			Frames(2);
 			Press(KeyCode.Space);
 			Assert.Equal(PickUpState.Placed, cup.activeState);
-			Assert.Contains(ReceivableEventType.receivedObject, heard);
+			Assert.Empty(heard);
 			Host.Run(1f);
+			Assert.Equal(new[] { ReceivableEventType.receivedObject }, heard);
 			Assert.Same(slot.transform, cup.transform.parent);
 			Assert.True((cup.transform.position - slot.transform.position - new Vector3(0f, 0.1f, 0f)).magnitude < 0.01f);
 			Assert.Equal(20f, cup.transform.eulerAngles.z, 1);
@@ -373,6 +390,13 @@ namespace MidQuest.Tests
 			Host.Run(1f);
 			Assert.Same(MQPlayerHands.instance._rightHand.transform, phone.transform.parent);
 			Assert.True((phone.transform.position - phone.transform.parent.position).magnitude < 0.01f);
+
+			// a pocket object without a light
+			phone._light = null;
+			Press(KeyCode.F);
+			Assert.Equal(PocketObjectState.Placed, phone.activeState);
+			Press(KeyCode.F);
+			Assert.Equal(PocketObjectState.Held, phone.activeState);
 		}
 
 		[Fact]
@@ -417,6 +441,15 @@ namespace MidQuest.Tests
 			RunUntil(() => MQZoneManager.instance.currentZone == MQZoneManager.Zone.F1_Hallway);
 			Assert.Equal(PocketObjectState.Held, phone.activeState);
 			Assert.True(phone._light.activeSelf);
+
+			// a pocket object never taken out stays in its place when the player enters a lit room
+			MQPocketObject spare = Make("Torch", TTMoveScript.instance.transform).AddComponent<MQPocketObject>();
+			spare._light = Make("Beam", spare.transform);
+			spare._automaticPhone = true;
+			Frames(1);
+			player.position = new Vector3(room.x, hallway.y, room.z);
+			RunUntil(() => MQZoneManager.instance.currentZone == MQZoneManager.Zone.F1_LivingRoom);
+			Assert.Same(TTMoveScript.instance.transform, spare.transform.parent);
 		}
 
 		[Fact]

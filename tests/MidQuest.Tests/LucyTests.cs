@@ -240,6 +240,14 @@ namespace MidQuest.Tests
 			Host.Run(0.6f);
 			Assert.Equal(player.transform, head.parent);
 			Assert.InRange((head.localPosition - new Vector3(0f, 0.7f, 0f)).magnitude, 0f, 0.001f);
+
+			// a pose with no exit ends when the player walks away from where he sat down
+			pose._poseExitTransform = null;
+			pose.activeState = PlayerPoseState.Posing;
+			Host.Run(1.1f);
+			Input.Hold(KeyCode.S, true);
+			RunUntil(() => pose.activeState == PlayerPoseState.NotPosing, 3f);
+			Input.Hold(KeyCode.S, false);
 		}
 
 		[Fact]

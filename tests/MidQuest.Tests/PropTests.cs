@@ -305,6 +305,31 @@ namespace MidQuest.Tests
 		}
 
 		[Fact]
+		public void ADroppedObjectGoesBackToItsPlaceOnceThePlayerHasWalkedAway()
+		{
+			MQPickupableBehaviour cup = null;
+			Vector3 start = Vector3.zero;
+			PlayWith(() =>
+			{
+				GameObject go = Thing("Cup", start = Ahead(1f));
+				go.AddComponent<MQStateVisibility>();
+				cup = go.AddComponent<MQPickupableBehaviour>();
+				cup._isObjectHoldable = true;
+				go.AddComponent<MQResetPosition>();
+			});
+			Take(cup);
+			Press(KeyCode.Mouse1);
+			Host.Run(1f);
+			Assert.Equal(PickUpState.Dropped, cup.activeState);
+			Assert.True((cup.transform.position - start).magnitude > 0.5f);
+
+			MQPlayer.instance.transform.position += new Vector3(2f, 0f, 0f);
+			Host.Run(1f);
+			Assert.True((cup.transform.position - start).magnitude < 0.01f);
+			Assert.Equal(VisibilityState.Visible, cup.GetComponent<MQStateVisibility>().activeState);
+		}
+
+		[Fact]
 		public void TheRadioTunesWhileInspectedAndIsSilencedInModernDay()
 		{
 			Play();

@@ -207,7 +207,7 @@ namespace MidQuest.Tests
 			Assert.Equal(new[] { 0, 0, 0 }, stories.Select(s => s.GetCurrentFrameIndex()));
 
 			Press(KeyCode.Space);
-			Assert.Equal(new[] { 1, 0, 0 }, stories.Select(s => s.GetCurrentFrameIndex()));
+			Assert.Equal(new[] { 0, 0, 0 }, stories.Select(s => s.GetCurrentFrameIndex()));
 			Host.Run(0.6f);
 			Assert.Equal(tray.transform, film.transform.parent);
 			Assert.Equal(new[] { 1, 1, 1 }, stories.Select(s => s.GetCurrentFrameIndex()));

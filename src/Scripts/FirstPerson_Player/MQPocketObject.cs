@@ -155,7 +155,8 @@ public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
 
         MQZoneManager.RegisterAllObserver(OnZoneChange);
 
-        _light.SetActive(false);
+        if (_light)
+            _light.SetActive(false);
 
         base.OnStart();
     }
@@ -173,7 +174,7 @@ public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
         {
             if (light.gameObject.activeSelf && light.enabled && light.intensity > 0f)
             {
-                if (activeState != PocketObjectState.Inactive)
+                if (activeState == PocketObjectState.Held)
                 {
                     Drop();
                 }
@@ -433,7 +434,8 @@ public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
 
         MQPlayerHands.instance.addToHand(_pickUpObject, _useHead, _prefHand);
 
-        _light.SetActive(true);
+        if (_light)
+            _light.SetActive(true);
 
         _playerPickUpPosition = _head.transform.position;
 
@@ -443,7 +445,8 @@ public class MQPocketObject : TTStateMachineBehaviour<PocketObjectState>
 
     public void Drop()
     {
-        _light.SetActive(false);
+        if (_light)
+            _light.SetActive(false);
 
         //if the torch is in hand, 
         if (_pickUpObject.transform.parent != null)

@@ -59,6 +59,7 @@ public class MQFootsteps : MonoBehaviour
         // Release footsteps audio instance
         if (_footstepAudioInstance != null)
         {
+            _footstepAudioInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             _footstepAudioInstance.release();
             _footstepAudioInstance = null;
         }

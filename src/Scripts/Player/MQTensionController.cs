@@ -28,8 +28,6 @@ public class MQTensionController : MonoBehaviour
     {
         // Create Audio Instance
         _audioInstanceTension = FMODUnity.RuntimeManager.CreateInstance(_audioEventTension);
-        FMOD.ATTRIBUTES_3D emitterPos = FMODUnity.RuntimeUtils.To3DAttributes(gameObject);
-        _audioInstanceTension.set3DAttributes(emitterPos);
 
         if (_audioInstanceTension == null)
         {
@@ -37,6 +35,9 @@ public class MQTensionController : MonoBehaviour
             enabled = false;
             return;
         }
+
+        FMOD.ATTRIBUTES_3D emitterPos = FMODUnity.RuntimeUtils.To3DAttributes(gameObject);
+        _audioInstanceTension.set3DAttributes(emitterPos);
 
         //hook upp the changes in zones observer
         _zoneManager = MQZoneManager.instance;

@@ -46,8 +46,8 @@ public class MQCameraBookmarker : MonoBehaviour
 
     public void GoToMain()
     {
-        transform.position 	= _camMain.transform.position;
-        transform.rotation 	= _camMain.transform.rotation;
+        _bookmarkedPosition = transform.position 	= _camMain.transform.position;
+        _bookmarkedRotation = transform.rotation 	= _camMain.transform.rotation;
     }
 
 

@@ -284,7 +284,7 @@ public class TTMoveScript : MonoBehaviour
 			return true;
 		}
 		
-		TTExtensions.StartCoroutineAfterNext(this, Stand(), _currentCoroutine, InterruptCoroutine.Yes);
+		_currentCoroutine = TTExtensions.StartCoroutineAfterNext(this, Stand(), _currentCoroutine, InterruptCoroutine.Yes);
 		
 		return true;
 	}
@@ -295,7 +295,7 @@ public class TTMoveScript : MonoBehaviour
 		
 		if(_crouching && _disableCrouchWhilstSprinting)
 		{
-			TTExtensions.StartCoroutineAfterNext(this, Stand(), _currentCoroutine, InterruptCoroutine.Yes);
+			_currentCoroutine = TTExtensions.StartCoroutineAfterNext(this, Stand(), _currentCoroutine, InterruptCoroutine.Yes);
 		}
 		
 		return true;
@@ -305,7 +305,7 @@ public class TTMoveScript : MonoBehaviour
 	{
 		if(_crouching && _disableCrouchWhilstSprinting)
 		{
-			TTExtensions.StartCoroutineAfterNext(this, Crouch(), _currentCoroutine, InterruptCoroutine.Yes);
+			_currentCoroutine = TTExtensions.StartCoroutineAfterNext(this, Crouch(), _currentCoroutine, InterruptCoroutine.Yes);
 		}
 		
 		_sprinting = false;

@@ -34,7 +34,7 @@ public class MQResetPosition : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        if (Application.isPlaying)
+        if (!Application.isPlaying)
 	    {
 	        return;
 	    }

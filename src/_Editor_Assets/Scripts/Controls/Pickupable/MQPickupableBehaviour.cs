@@ -571,11 +571,13 @@ public class MQPickupableBehaviour : TTStateMachineBehaviour<PickUpState> {
             _rigidBody.isKinematic = true;
         }
 
-        _originalParent = _pickUpObject.transform.parent;
-        _originalPosition = _pickUpObject.transform.localPosition;
-        _originalGlobalPosition = _pickUpObject.transform.position;
-        _originalLocalRotation = _pickUpObject.transform.localRotation.eulerAngles;
-        _originalGlobalRotation = _pickUpObject.transform.rotation.eulerAngles;
+        if( activeState != PickUpState.Inspected ) {
+            _originalParent = _pickUpObject.transform.parent;
+            _originalPosition = _pickUpObject.transform.localPosition;
+            _originalGlobalPosition = _pickUpObject.transform.position;
+            _originalLocalRotation = _pickUpObject.transform.localRotation.eulerAngles;
+            _originalGlobalRotation = _pickUpObject.transform.rotation.eulerAngles;
+        }
         
         MQPlayerHands.instance.addToHand( _pickUpObject, _useHead, _prefHand );
 
@@ -680,7 +682,8 @@ public class MQPickupableBehaviour : TTStateMachineBehaviour<PickUpState> {
         Vector3 origin = _pickUpObject.transform.position;
         RaycastHit groundHitObject = new RaycastHit();
 
-        if( Physics.Raycast( origin, Vector3.down, out groundHitObject, 10.0f, layerMask ) ) {
+        if( !Physics.Raycast( origin, Vector3.down, out groundHitObject, 10.0f, layerMask ) ) {
+            groundHitObject.distance = Mathf.Infinity;
         }
 
         Vector3 p_origin = _player.transform.position;

@@ -186,7 +186,10 @@ public class MQPlayerFaint : TTStateMachineBehaviour<PlayerFaintState>
         FMOD.Studio.PLAYBACK_STATE pState = new FMOD.Studio.PLAYBACK_STATE();
         _audioInstanceFaint.getPlaybackState(out pState);
 		while ( pState == FMOD.Studio.PLAYBACK_STATE.PLAYING )
+		{
 			yield return 0;
+			_audioInstanceFaint.getPlaybackState(out pState);
+		}
         _audioInstanceFaint.release();
 
         yield return StartCoroutine ( lerpAudio ( true, 1.0f ) );

@@ -72,7 +72,7 @@ public class MQItem : MonoBehaviour
 
 		if (_category >= 0 && _index >= 0)
 		{
-			string key = GetKey();
+			string key = GetKey(true);
 
 			if (key != null && key.Length > 0)
 			{

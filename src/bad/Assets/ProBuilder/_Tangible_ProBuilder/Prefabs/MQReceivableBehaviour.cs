@@ -304,7 +304,7 @@ public class MQReceivableBehaviour : MonoBehaviour
 			//NO INDEX TO MATCH, JUST FIND THE FIRST ONE
 			for (int i = 0; i < _targetPlacementLocations.Length; i++)
 			{
-				if (ReceivableChildCount(_targetPlacementLocations[i]) <= _objectLimit || _objectLimit==0)
+				if (ReceivableChildCount(_targetPlacementLocations[i]) < _objectLimit || _objectLimit==0)
 				{
 					targetIndex = i;
 					break;
@@ -475,9 +475,6 @@ public class MQReceivableBehaviour : MonoBehaviour
 		
 		//UPDATE REACH
 		_inReach.CheckObjectsInReach();
-
-		_eventManager.NotifyObserversOfEvent(this); //EVENTS
-		notifyDelegates(ReceivableEventType.receivedObject);
 		
 		return true;
 	}

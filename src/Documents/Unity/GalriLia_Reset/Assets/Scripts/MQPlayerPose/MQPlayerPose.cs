@@ -16,6 +16,7 @@ public class MQPlayerPose : TTStateMachineBehaviour<PlayerPoseState>
 	TTMoveScript _moveScript			= null;
 	TTMouseLook _mouseLook				= null;
 	Vector3 _headPosition				= default ( Vector3 );
+	Vector3 _poseStartPosition			= default ( Vector3 );
 
 	protected override void OnStart()
 	{
@@ -50,6 +51,7 @@ public class MQPlayerPose : TTStateMachineBehaviour<PlayerPoseState>
 			_controller.transform.position			= new Vector3 ( _poseExitTransform.position.x, _controller.transform.position.y, _poseExitTransform.position.z );
 		}
 
+		_poseStartPosition							= _controller.transform.position;
 		StartCoroutine ( TTCoroutines.MoveObject ( _head.transform, new Vector3 ( _poseTransform.position.x, _poseTransform.position.y, _poseTransform.position.z ), 1f, false ) );
 
 		if ( _rotateHead )
@@ -72,7 +74,7 @@ public class MQPlayerPose : TTStateMachineBehaviour<PlayerPoseState>
 				_mouseLook.controlledExternally			= false;
 			}
 
-			Vector3 diff								= _controller.transform.position - _poseExitTransform.position;
+			Vector3 diff								= _controller.transform.position - ( _poseExitTransform ? _poseExitTransform.position : _poseStartPosition );
 			float groundDist							= Mathf.Sqrt ( diff.x * diff.x + diff.z * diff.z );
 
 			if ( groundDist >= _unposeDistance )
