@@ -117,6 +117,13 @@ namespace MidQuest.Tests
 			Frames(3);
 			Assert.Equal(Zone.F1_LivingRoom, MQZoneManager.instance.currentZone);
 			Assert.Equal(far.transform.position, lucy.transform.position);
+
+			// in the hallway the same node is nearest: she is shown there again
+			MQPlayer.instance.transform.position = new Vector3(-13f, 5.4f, -4.5f);
+			Frames(3);
+			Assert.Equal(Zone.F1_Hallway, MQZoneManager.instance.currentZone);
+			Assert.Equal(far.transform.position, lucy.transform.position);
+			Assert.True(lucy.GetComponent<MQStateVisibility>().IsVisible());
 		}
 
 		[Fact]

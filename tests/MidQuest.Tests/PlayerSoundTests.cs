@@ -113,6 +113,11 @@ namespace MidQuest.Tests
 			Frames(10);
 			Assert.Equal(PLAYBACK_STATE.PLAYING, sound.state);
 			Assert.InRange(Parameter(sound, "Intensity"), 0f, 0.2f);
+
+			Object.Destroy(rain.gameObject);
+			Frames(1);
+			Assert.True(sound.released);
+			Assert.Equal(PLAYBACK_STATE.STOPPED, sound.state);
 		}
 
 		[Fact]

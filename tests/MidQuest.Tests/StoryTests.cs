@@ -387,6 +387,17 @@ namespace MidQuest.Tests
 			Assert.Equal("Two", label.text);
 			Assert.Equal(0f, label.color.a);
 			Assert.Equal(new[] { "started", "shown", "visible", "hiding", "gone", "shown", "visible", "hiding", "gone", "ended" }, heard.heard);
+
+			// a line asked for while another is held waits until that one has faded out
+			MQInspectorTextBehaviour.DisplayDialogue("Three", 1f);
+			Host.Run(2.5f);
+			MQInspectorTextBehaviour.DisplayDialogue("Four", 1f);
+			Host.Run(0.3f);
+			Assert.Equal("Three", label.text);
+			Assert.Equal(1f, label.color.a);
+			Host.Run(2.7f);
+			Assert.Equal("Four", label.text);
+			Assert.Equal(1f, label.color.a);
 		}
 
 		[Fact]
@@ -408,6 +419,8 @@ namespace MidQuest.Tests
 				john = Item("John", family.transform, MQCommonItems.Category.Characters, (int)MQCommonItems.Characters.John);
 				john.SetActive(false);
 			});
+			// a story frame restores the pose before the character's Start
+			((MQSBTrackableCallback)rose.GetComponent<MQCharacter>()).TrackableFieldUpdated("_animationName", "Sitting");
 			Frames(2);
 			Animator animator = rose.GetComponent<Animator>();
 			Assert.Equal("Sitting", animator.currentStateName);

@@ -117,6 +117,7 @@ public class MQLucyEffectBehaviour : MonoBehaviour
     if (!_lucy) { return; } //never started: no effects to reset
     StopAllCoroutines();
     _isRamping = false;
+    _effectOn = false;
     _contrast.outOfProximity();
     _blur.outOfProximity();
     _tunnel.outOfProximity();

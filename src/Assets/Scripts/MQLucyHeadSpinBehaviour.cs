@@ -131,9 +131,12 @@ public class MQLucyHeadSpinBehaviour : TTStateMachineBehaviour<MQHeadSpinState>
 
   private IEnumerator LookAt(GameObject target, float speed)
   {
-    if (_audioInstanceHeadCrack != null && _lucy.useCrackAudio)
+    if (_audioInstanceHeadCrack != null)
     {
-      _audioInstanceHeadCrack.start();
+      if (_lucy.useCrackAudio)
+      {
+        _audioInstanceHeadCrack.start();
+      }
       _audioInstanceHeadCrack.release();
     }
 

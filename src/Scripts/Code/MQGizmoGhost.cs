@@ -21,9 +21,7 @@ public class MQGizmoGhost : MonoBehaviour
       _meshes = null;
       return;
     }
-    _meshes = new MeshFilter[filters.Length + 1];
-    _meshes[0] = GetComponent<MeshFilter>();
-    filters.CopyTo(_meshes, 1);
+    _meshes = filters;
   }
 
   void OnDrawGizmos()

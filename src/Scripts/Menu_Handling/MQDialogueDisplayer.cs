@@ -205,8 +205,8 @@ public class MQDialogueDisplayer : MonoBehaviour
     
     protected IEnumerator ShowDialogue(string text, float time = 5f, float fadeInSpeed = 2.0f, float fadeOutSpeed = 0.2f)
     {
-        //wait for coroutine to be free so we can use it
-        while (_isCoroutineRunning)
+        //wait for coroutine to be free and any dialogue on display to be hidden so we can use it
+        while (_isCoroutineRunning || _dialogueOnDisplay)
             yield return MQGameManager.MaintainCoroutines();
 
         NotifyDialogueLineBeingShown(fadeInSpeed);

@@ -96,6 +96,7 @@ public class MQRainMaster : TTStateMachineBehaviour<MQRainMaster.RainIntensity>
     {
         if (_audioInstance != null)
         {
+            _audioInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
             _audioInstance.release();
             _audioInstance = null;
         }
@@ -104,6 +105,7 @@ public class MQRainMaster : TTStateMachineBehaviour<MQRainMaster.RainIntensity>
 
     public void ToggleRain()
     {
+        enabled = !enabled;
         ToggleRain(!enabled);
     }
 

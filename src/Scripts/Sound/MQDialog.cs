@@ -41,6 +41,7 @@ public class MQDialog : MonoBehaviour
         if(_runningDialogRoutine != null)
         {
             StopCoroutine(_runningDialogRoutine);
+            MQSubtitleManager.instance.setSubtitlesActive (false);
         }
         
         _runningDialogRoutine = null;

@@ -65,7 +65,8 @@ public class MQDialogData
 			dialogLine.audioFilename = (string)row["AUDIO"];
 			dialogLine.comment = (string)row["COMMENTS"];
             
-			MQCharacter.Character character = (MQCharacter.Character)System.Enum.Parse(typeof(MQCharacter.Character), (string)row["CHARACTER"]);
+			MQCharacter.Character character;
+			System.Enum.TryParse((string)row["CHARACTER"], out character);
 
 			if (System.Enum.IsDefined (typeof(MQCharacter.Character), character)) {
 				dialogLine.character = character;

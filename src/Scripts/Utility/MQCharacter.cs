@@ -125,7 +125,10 @@ public class MQCharacter : MonoBehaviour, MQSBTrackableCallback
     private IEnumerator UpdateCharacterCollider()
     {
         if (_skinRenderer == null || _collider == null)
+        {
+            _updateColliderRoutine = null;
             yield break;
+        }
 
         //store whatever updateOffScreen value we had from the inspector
         bool updateWhenOffscreen = _skinRenderer.updateWhenOffscreen;

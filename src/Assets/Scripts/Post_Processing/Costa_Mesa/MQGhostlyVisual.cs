@@ -144,7 +144,7 @@ public class MQGhostlyVisual : MonoBehaviour {
 
     public IEnumerator bloom(bool enable)
     {
-		_effectIsActive = true; 
+		_effectIsActive = enable; 
 
         if (!_sepia.enabled)
         {

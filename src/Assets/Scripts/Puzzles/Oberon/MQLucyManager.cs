@@ -227,7 +227,7 @@ public class MQLucyManager : TTStateMachineBehaviour<MQLucyState>
 		set
 		{
 			_reactionRadius = value;
-			_triggerCollider.radius = value;
+			_triggerCollider.radius = value / _triggerCollider.transform.lossyScale.x;
 		}
 	}
 

@@ -125,6 +125,7 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 		string targetZone = targetFloor.Substring ( 0, 2 );
 
 		MQExtensions.SetObjectVisibility ( _Lucy, false ); // Turn off Lucy temporarily to run the checking of her line of sight.
+		_targetNode = null; // The next check places her again, even at the node she is at.
 		
 		foreach ( NodeWithZone _object in _roomNodes )
 		{
