@@ -46,6 +46,8 @@ public class MQLightFlickerBehaviour : TTStateMachineBehaviour<LightFlickerState
 	private bool _coroutineRunning;
 	private Coroutine _currentCoroutine;
 	private EventInstance _audioInstanceFlicker;
+	private Vector3 _offset;
+	private bool _flickered;
 
 
 	protected override void OnAwake()
@@ -189,13 +191,15 @@ public class MQLightFlickerBehaviour : TTStateMachineBehaviour<LightFlickerState
 	{
 		if (_lightSwitch && _lightSwitchDoesntChangeWithFlicker)
 		{
-			_lightSwitchSync = _lightSwitch._syncWithMQLights;
+			if (_lightSwitch._syncWithMQLights)
+				_lightSwitchSync = true;
 			_lightSwitch._syncWithMQLights = false;
 		}
 
 		//get the flicker state back to normal
 		_coroutineRunning = false;
 		StopAllCoroutines();
+		StartCoroutine(flickerMovement());
 		_currentCoroutine = this.StartCoroutineAfterNext(SetFlickerActive(true), _currentCoroutine, InterruptCoroutine.Yes);
 	}
 
@@ -204,9 +208,10 @@ public class MQLightFlickerBehaviour : TTStateMachineBehaviour<LightFlickerState
 		if (_lightSwitch && _lightSwitchDoesntChangeWithFlicker)
 				_lightSwitch._syncWithMQLights = _lightSwitchSync;
 
-		//stop the light movement
+		//stop the light effects (the movement goes on)
 		_coroutineRunning = false;
 		StopAllCoroutines();
+		StartCoroutine(flickerMovement());
 		_currentCoroutine = this.StartCoroutineAfterNext(SetFlickerActive(false), _currentCoroutine, InterruptCoroutine.Yes);
 	}
 
@@ -322,6 +327,15 @@ public class MQLightFlickerBehaviour : TTStateMachineBehaviour<LightFlickerState
 				}
 			}
 
+			//faded out: disable the lights if asked to
+			if (!active && !_coroutineRunning && _disableLightsAfterFlicker)
+			{
+				for (int j = 0; j < _sources.Length; j++)
+					_sources[j].enabled = false;
+				if (_light)
+					_light.activeState = LightState.Off;
+			}
+
 			yield return MQGameManager.MaintainCoroutines();
 		}
 	}
@@ -329,25 +343,22 @@ public class MQLightFlickerBehaviour : TTStateMachineBehaviour<LightFlickerState
 
 	private IEnumerator flickerMovement()
 	{
-		Vector3 offset = Vector3.zero;
-		bool flickered = false;
-
 		while (true)
 		{
 			if (_allowMovement)
 			{
-				if (flickered)
+				if (_flickered)
 				{
-					transform.position -= offset;
-					flickered = false;
+					transform.position -= _offset;
+					_flickered = false;
 				}
 				else if (UnityEngine.Random.Range(0f, 1f) < _flickerFrequency)
 				{
-					offset.x = UnityEngine.Random.Range(_flickerOffset, -_flickerOffset);
-					offset.y = UnityEngine.Random.Range(_flickerOffset, -_flickerOffset);
-					offset.z = UnityEngine.Random.Range(_flickerOffset, -_flickerOffset);
-					transform.position += offset;
-					flickered = true;
+					_offset.x = UnityEngine.Random.Range(_flickerOffset, -_flickerOffset);
+					_offset.y = UnityEngine.Random.Range(_flickerOffset, -_flickerOffset);
+					_offset.z = UnityEngine.Random.Range(_flickerOffset, -_flickerOffset);
+					transform.position += _offset;
+					_flickered = true;
 				}
 			}
 

@@ -125,7 +125,7 @@ public class MQStateTelevision : MQUnseenStateBehaviour<TelevisionState> {
 					
 					channelNo++;
 					
-					if (channelNo > 2) {
+					if (channelNo >= channelTex.Length) {
 						channelNo = 0;
 					}
 					

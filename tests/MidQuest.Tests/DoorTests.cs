@@ -360,8 +360,12 @@ namespace MidQuest.Tests
 		{
 			Play();
 			GameObject drawer = null;
+			MQTransformActionPull cabinet = null;
 			Host.Build(() =>
 			{
+				cabinet = Make("Cabinet", null, Spawn + new Vector3(3f, 0f, 3f)).AddComponent<MQTransformActionPull>();
+				cabinet.pullTransform = Make("Cabinet Drawer", cabinet.transform).transform;
+				cabinet.pullTransform.localPosition = new Vector3(0f, 0.5f, 0.1f);
 				drawer = Make("Drawer", null, Spawn + new Vector3(1.2f, 1.37f, 0.22f));
 				drawer.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.25f, 0.5f);
 				MQTransformActionPull pull = drawer.AddComponent<MQTransformActionPull>();
@@ -407,6 +411,19 @@ namespace MidQuest.Tests
 			Assert.Equal(starts + 1, sound.startCount);
 			Host.Run(1f);
 			Assert.Equal(closedX, drawer.transform.position.x, 3);
+
+			// A pull of another transform moves that one from where it is; pushing it back halfway through takes over
+			cabinet.StartAction();
+			Frames(2);
+			Assert.InRange((cabinet.pullTransform.localPosition - new Vector3(0f, 0.5f, 0.1f)).magnitude, 0f, 0.05f);
+			Host.Run(1.5f);
+			Assert.Equal(new Vector3(0f, 0.5f, 1.1f), cabinet.pullTransform.localPosition);
+			cabinet.StartReverseAction();
+			Host.Run(0.5f);
+			cabinet.StartAction();
+			Host.Run(1.5f);
+			Assert.True(cabinet.ActionStopped());
+			Assert.Equal(new Vector3(0f, 0.5f, 1.1f), cabinet.pullTransform.localPosition);
 		}
 
 		[Fact]

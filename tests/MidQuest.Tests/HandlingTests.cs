@@ -99,14 +99,24 @@ namespace MidQuest.Tests
 			Play();
 			MQLight lamp = null;
 			MQLightFlickerBehaviour flicker = null;
+			MQLightSwitch lightSwitch = null;
+			Vector3 home = new Vector3(-14f, 8f, -8f);
 			Host.Build(() =>
 			{
-				lamp = Lamp("Lamp", new Vector3(-14f, 8f, -8f));
+				lightSwitch = Box("Switch", Ahead(1.5f)).AddComponent<MQLightSwitch>();
+				lamp = Lamp("Lamp", home);
 				Set(lamp, "_activeState", LightState.On);
+				lightSwitch._lights = new[] { lamp };
 				flicker = lamp.gameObject.AddComponent<MQLightFlickerBehaviour>();
 				flicker._light = lamp;
 				flicker._minIntensity = 0.2f;
 				flicker._maxIntensity = 0.6f;
+				// It flickers from the start, jitters the lamp, and holds its switch's sync while it flickers
+				Set(flicker, "_activeState", LightFlickerState.On);
+				flicker._allowMovement = true;
+				flicker._flickerFrequency = 1f;
+				flicker._flickerOffset = 0.05f;
+				flicker._lightSwitch = lightSwitch;
 			});
 			Frames(2);
 			Light bulb = lamp.GetComponentInChildren<Light>();
@@ -114,22 +124,38 @@ namespace MidQuest.Tests
 			flicker.enableFlicker(true);
 			EventInstance loop = FMODUnity.RuntimeManager.instances.Single(i => i.path == "event:/SFX/Bulb Flicker Loop");
 			Assert.Equal(PLAYBACK_STATE.PLAYING, loop.state);
+			Assert.False(lightSwitch._syncWithMQLights);
 			List<float> seen = new List<float>();
+			HashSet<Vector3> places = new HashSet<Vector3>();
 			for (int i = 0; i < 240; ++i)
 			{
 				Host.Frame();
 				seen.Add(bulb.intensity);
+				places.Add(lamp.transform.position);
 			}
 			Assert.True(seen.Skip(120).Distinct().Count() > 20);
 			Assert.All(seen.Skip(120), v => Assert.InRange(v, 0.19f, 1f));
+			Assert.True(places.Count > 20);
 
+			RunUntil(() => lamp.transform.position != home);
 			flicker.enableFlicker(false);
+			Assert.True(lamp.transform.position == home);
+			Assert.True(lightSwitch._syncWithMQLights);
 			Assert.Equal(PLAYBACK_STATE.STOPPED, loop.state);
 			Assert.True(loop.released);
 			Host.Run(3f);
 			Assert.Equal(1f, bulb.intensity, 3);
 			Assert.True(bulb.enabled);
 			Assert.Equal(LightState.On, lamp.activeState);
+
+			// Set to disable the lights after flickering, it fades them out and leaves them off
+			flicker._disableLightsAfterFlicker = true;
+			flicker.enableFlicker(true);
+			Host.Run(1f);
+			flicker.enableFlicker(false);
+			Host.Run(3f);
+			Assert.False(bulb.enabled);
+			Assert.Equal(LightState.Off, lamp.activeState);
 		}
 
 		[Fact]

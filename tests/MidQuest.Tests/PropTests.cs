@@ -197,6 +197,15 @@ namespace MidQuest.Tests
 			Turned(r.arm.transform, 0f, 0f, 0f);
 			Assert.Equal(PLAYBACK_STATE.STOPPED, Record.state);
 
+			// With the record taken off, the arm stays put
+			Transform vinyl = r.turntable.transform.GetChild(0);
+			vinyl.SetParent(null);
+			Use(r.arm);
+			Host.Run(1f);
+			Assert.False(r.player.playerOn || r.arm.isOnVinyl);
+			Turned(r.arm.transform, 0f, 0f, 0f);
+			vinyl.SetParent(r.turntable.transform);
+
 			MQRecordPlayerMaster master = null;
 			Host.Build(() =>
 			{
@@ -223,6 +232,8 @@ namespace MidQuest.Tests
 			Assert.InRange(position, 10000 - 1770, 10000 - 1730);
 			master.activeState = RecordPlayerMasterState.RecordOff;
 			Assert.False(r.player.playerOn);
+			master.activeState = RecordPlayerMasterState.RecordStutter;
+			Assert.Equal(RecordPlayerMasterState.RecordOff, master.activeState);
 		}
 
 		[Fact]
@@ -427,6 +438,15 @@ namespace MidQuest.Tests
 			hallway.activeState = Period.ModernDay;
 			hallway.activeState = Period.Past1958;
 			Assert.Equal(PLAYBACK_STATE.STOPPED, loop.state);
+
+			// A burning fire that goes (the scene unloads) takes its loop with it
+			fire.activeState = FlameState.Active;
+			Frames(5);
+			Assert.Equal(PLAYBACK_STATE.PLAYING, loop.state);
+			Object.Destroy(fire.gameObject);
+			Frames(1);
+			Assert.Equal(PLAYBACK_STATE.STOPPED, loop.state);
+			Assert.True(loop.released);
 		}
 
 		// The player takes the object in reach into the hand (Interact inspects, Interact again holds)

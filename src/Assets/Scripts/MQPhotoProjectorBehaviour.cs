@@ -33,6 +33,16 @@ public class MQPhotoProjectorBehaviour : MonoBehaviour
     _audioInstanceProjector.set3DAttributes(attrib);
   }
 
+  private void OnDestroy()
+  {
+    if (_audioInstanceProjector != null)
+    {
+      _audioInstanceProjector.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+      _audioInstanceProjector.release();
+      _audioInstanceProjector = null;
+    }
+  }
+
   private void onObjectReceived(ReceivableEventType action, MQReceivableBehaviour behaviour)
   {
     switch (action)

@@ -43,6 +43,17 @@ public class MQFireplaceBehaviour : MQUnseenStateBehaviour<FlameState>
 		
 		base.OnStart();
 	}
+
+	void OnDestroy()
+	{
+		if( _audioInstance != null )
+		{
+			_audioInstance.stop (FMOD.Studio.STOP_MODE.IMMEDIATE);
+			_audioInstance.release ();
+			_audioInstance = null;
+		}
+	}
+
 	#region States
 	void Active_EnterState()
 	{

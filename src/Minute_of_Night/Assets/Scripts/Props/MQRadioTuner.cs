@@ -33,7 +33,7 @@ public class MQRadioTuner : MonoBehaviour
         MQZoneManager.Zone zone = zones.FindZoneForGameObject(gameObject);
         zones.GetZoneComponent(zone).RegisterAllObserver(OnTimeSwitch, true);
 
-        _dialAngle = _dial.localRotation.z;
+        _dialAngle = _dial.localEulerAngles.z;
         SetRadioFrequency(0f);
     }
 

@@ -135,7 +135,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 		if(_transformScript._rotateDistance == 0.0f) {
 			return 0.0f; // We got a bad rotate value!
 		}
-		float value=_doorYawClosed - transform.rotation.eulerAngles.y;
+		float value=Mathf.DeltaAngle(transform.localEulerAngles.y, _doorYawClosed);
 		value/=_transformScript._rotateDistance;
 
 		value=Mathf.Abs(value);
@@ -213,7 +213,6 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 
 		_doorOpen=false;
 		_tooCloseToDoor=true;
-		_playAudioOnNextState=true;
 
 		if(_hover!=null) {
 			_hover.UpdateHoverText("Open");
@@ -230,6 +229,7 @@ public class MQStateDoor : MQUnseenStateBehaviour<DoorState> {
 			SetDoorSpeed(_stateDoorRotateBehaviour.activeState);
 			_audioInstance.start();
 		}
+		_playAudioOnNextState=true;
 	}
 
 	void Opening_EnterState() {

@@ -38,13 +38,13 @@ public class MQTransformActionPull : MQTransformAction
         switch(_axis)
         {
             case PullAxis.X:
-                localAxis = transform.localPosition.x;
+                localAxis = pullTransform.localPosition.x;
                 break;
             case PullAxis.Y:
-                localAxis = transform.localPosition.y;
+                localAxis = pullTransform.localPosition.y;
                 break;
             case PullAxis.Z:
-                localAxis = transform.localPosition.z;
+                localAxis = pullTransform.localPosition.z;
                 break;
             default:
                 break;
@@ -68,6 +68,7 @@ public class MQTransformActionPull : MQTransformAction
         targetDistance = open ? pullDistance : 0;
         if(open || pushableAfterPull)
         {
+            StopAllCoroutines();
             StartCoroutine(pull());
         }
     }
@@ -86,7 +87,7 @@ public class MQTransformActionPull : MQTransformAction
 
         float time = 0;
 
-        Vector3 startPos = transform.localPosition;
+        Vector3 startPos = pullTransform.localPosition;
         Vector3 endPos = pullTransform.localPosition;
 
         switch(_axis)

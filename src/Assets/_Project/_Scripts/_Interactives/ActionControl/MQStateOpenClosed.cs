@@ -46,6 +46,16 @@ public class MQStateOpenClosed : MQUnseenStateBehaviour<OpenClosedState>
 		
 	}
 
+	void OnDestroy()
+	{
+		if( _audioInstance != null )
+		{
+			_audioInstance.stop (FMOD.Studio.STOP_MODE.IMMEDIATE);
+			_audioInstance.release ();
+			_audioInstance = null;
+		}
+	}
+
 	void OnValidate()
 	{
 		if( _audioInstance != null )

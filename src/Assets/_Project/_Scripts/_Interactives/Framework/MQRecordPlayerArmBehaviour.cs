@@ -31,6 +31,7 @@ public class MQRecordPlayerArmBehaviour : MQInteractableBehaviour {
         if( !_player.playerOn || !_checkedForVinyl )
         {
             _vinyl = _player.GetComponentInChildren<MQVinylBehaviour>();
+            _checkedForVinyl = false;
             if( _vinyl )
             {
                 _checkedForVinyl = true;

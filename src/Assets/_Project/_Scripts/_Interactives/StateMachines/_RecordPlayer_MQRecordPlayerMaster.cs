@@ -41,6 +41,8 @@ public class MQRecordPlayerMaster : TTStateMachineBehaviour<RecordPlayerMasterSt
 
     void RecordOff_EnterState()
     {
+        _isPlaying = false;
+        StopAllCoroutines();
         if (_recordPlayer.playerOn)
         {
             _arm.Interact(null);
