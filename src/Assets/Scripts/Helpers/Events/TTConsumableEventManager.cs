@@ -10,9 +10,9 @@ public class TTConsumableEventManager<EVENT_TYPE> : TTBaseEventManager<EVENT_TYP
 		TTEventObserver eventObs = GetObserverForEvent(eventVal);
 		TTEventObserver.DelegateInfo[] dels = eventObs.GetDelegates();
 		
-		TTEventObserver.DelegateInfo[] dels2 = _allObserver.GetDelegates();
+		TTEventObserver.DelegateInfo[] allDels = _allObserver.GetDelegates();
 		
-		dels = dels2.Concat(dels).ToArray();
+		dels = allDels.Concat(dels).ToArray();
 		
 		for(int i = 0; i < dels.Length; ++i)
 		{

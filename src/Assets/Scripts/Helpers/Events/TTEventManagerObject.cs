@@ -16,10 +16,10 @@ public class TTEventManagerObject<EVENT_TYPE, OBJECT_TYPE> : TTBaseEventManager<
 		TTEventObserver eventObs = GetObserverForEvent(eventVal);
 		TTEventObserver.DelegateInfo[] dels = eventObs.GetDelegates();
 		
-		TTEventObserver.DelegateInfo[] dels2 = _allObserver.GetDelegates();
+		TTEventObserver.DelegateInfo[] allDels = _allObserver.GetDelegates();
 		
 		
-		dels = dels2.Concat(dels).ToArray();
+		dels = allDels.Concat(dels).ToArray();
 		
 		for(int i = 0; i < dels.Length; ++i)
 		{
