@@ -210,8 +210,6 @@ public class TTMoveScript : MonoBehaviour
 		{
 			if(!_crouching && Mathf.Abs(_headYStart - _head.transform.localPosition.y) <=  _bobHeight + 0.01f)
 			{
-				float headYStart = _headYStart;
-				
 				if(!_playerIdle && _enableHeadBob)
 				{
 					Vector2 playerVelocity = new Vector2(_playerMove.x, _playerMove.z);
@@ -227,7 +225,7 @@ public class TTMoveScript : MonoBehaviour
 					_bobY = Mathf.Sin(_bobAng) * _bobHeight * 0.5f;
 				}
 				
-				_head.transform.localPosition = new Vector3(0.0f, headYStart + _bobY, 0.0f);
+				_head.transform.localPosition = new Vector3(0.0f, _headYStart + _bobY, 0.0f);
 			}
 		}
 
