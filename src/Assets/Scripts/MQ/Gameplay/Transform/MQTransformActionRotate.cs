@@ -30,7 +30,7 @@ public class MQTransformActionRotate : MQTransformAction
     private Quaternion _startingRotation;
 
     private bool _coroutineIsRunning;
-    private bool _open;
+    private bool _closing;
 
 
     private void Start()
@@ -48,7 +48,7 @@ public class MQTransformActionRotate : MQTransformAction
     /// </summary>
     public override void StartAction()
     {
-        _open = false;
+        _closing = false;
         StartAction_();
     }
 
@@ -57,7 +57,7 @@ public class MQTransformActionRotate : MQTransformAction
     /// </summary>
     public override void StartReverseAction()
     {
-        _open = true;
+        _closing = true;
         StartAction_();
     }
 
@@ -74,7 +74,7 @@ public class MQTransformActionRotate : MQTransformAction
         }
 
         //Get the euler rotation
-        if (!_open)
+        if (!_closing)
         {
             Vector3 euler = _targetRotation.eulerAngles;
 
