@@ -81,8 +81,7 @@ public class MQSBFrame
                         continue;
                     }
 
-                    GameObject itemObjRef = itemRef.gameObject;
-                    _diffListObjects[i] = itemObjRef;
+                    _diffListObjects[i] = itemRef.gameObject;
                 }
             }
             for (int i = 0; i < _transitionConditions.Count; ++i)
@@ -163,8 +162,7 @@ public class MQSBFrame
     
     public bool DoesObjectExistInFrame(GameObject obj)
     {
-        bool exists = _diffListObjects.Contains(obj);
-        return exists;
+        return _diffListObjects.Contains(obj);
     }
 
     public MQSBFrameData GetObjectFrameData(GameObject obj)

@@ -21,8 +21,7 @@ public class MQDemoControls : MQUIMenu
     protected override void OnEnter()
     {
         _continueButton.gameObject.SetActive(uiManager.stackSize == 1);
-        Button button = _continueButton.gameObject.activeSelf ? _continueButton : _backButton;
-        SelectDefaultMenuItem(button);
+        SelectDefaultMenuItem(_continueButton.gameObject.activeSelf ? _continueButton : _backButton);
     }
 
     private void OnContinueClicked()
