@@ -152,7 +152,7 @@ public class MQLightFailBehaviour : TTStateMachineBehaviour<LightFailState>
 
     if (_sparks)
     {
-      sparks = (GameObject)GameObject.Instantiate(_sparks, gameObject.transform.position, _sparks.transform.rotation);
+      sparks = GameObject.Instantiate(_sparks, gameObject.transform.position, _sparks.transform.rotation);
     }
 
     _audioInstanceBlow.start();
