@@ -9,7 +9,7 @@ public class MQSBTrackableAttribute : System.Attribute
 {
     private int _priority = 0;
     private bool _trackable = true;
-    private object _defaultValue = (int)0;
+    private object _defaultValue = 0;
 
     /// <summary>
     /// Indicates a field or property can be tracked in MQSBFrameData
