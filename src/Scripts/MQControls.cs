@@ -143,8 +143,7 @@ public class MQControls : PlayerActionSet
     {
         get
         {
-            InputDevice activeDevice = InputManager.ActiveDevice;
-            return activeDevice != InputDevice.Null ? _lookSensitivityController : _lookSensitivity;
+            return InputManager.ActiveDevice != InputDevice.Null ? _lookSensitivityController : _lookSensitivity;
         }
     }
 
@@ -184,8 +183,7 @@ public class MQControls : PlayerActionSet
     {
         get
         {
-            InputDevice activeDevice = InputManager.ActiveDevice;
-            return activeDevice != InputDevice.Null ? _examineSensitivityController : _examineSensitivity;
+            return InputManager.ActiveDevice != InputDevice.Null ? _examineSensitivityController : _examineSensitivity;
         }
     }
     
@@ -195,8 +193,7 @@ public class MQControls : PlayerActionSet
     /// </summary>
     public static bool InputIsKeyboard()
     {
-        InputDevice activeDevice = InputManager.ActiveDevice;
-        return activeDevice == InputDevice.Null;
+        return InputManager.ActiveDevice == InputDevice.Null;
     }
 
     /// <summary>

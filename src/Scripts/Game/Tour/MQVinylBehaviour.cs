@@ -23,10 +23,8 @@ public class MQVinylBehaviour : MonoBehaviour
 			_audioInstance = FMODUnity.RuntimeManager.CreateInstance(_vinylAudio);
 			_audioInstance.getParameter("Vinyl FX", out _audioVinylParam);
 			_audioInstance.getParameter("Door State", out _audioDoorParam);
-			MQZoneManager.Zone zone = MQZoneManager.Zone.F1_LivingRoom;
-			MQZoneManager.instance.GetZoneComponent(zone).RegisterAudioParam(_audioDoorParam);
-			FMOD.ATTRIBUTES_3D attr = FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject);
-			_audioInstance.set3DAttributes(attr);
+			MQZoneManager.instance.GetZoneComponent(MQZoneManager.Zone.F1_LivingRoom).RegisterAudioParam(_audioDoorParam);
+			_audioInstance.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
 		}
 
 		_audioVinylParam.setValue(1);
