@@ -48,11 +48,11 @@ public class MQStateTelevision : MQUnseenStateBehaviour<TelevisionState> {
 		screenMats [0].mainTexture = channelTex [channelNo];
 		screenMats [0].SetTextureScale ("_MainTex", new Vector2 (1, 1f / channelFrames [channelNo]));
 		
-		MovieTexture test = screenMats [0].mainTexture as MovieTexture;
+		MovieTexture movie = screenMats [0].mainTexture as MovieTexture;
 		
-		if (test) {
-			test.loop = true;
-			test.Play ();
+		if (movie) {
+			movie.loop = true;
+			movie.Play ();
 		}
 	}
 
@@ -76,11 +76,11 @@ public class MQStateTelevision : MQUnseenStateBehaviour<TelevisionState> {
 
 		screenRenderer.enabled = true;
 				
-		MovieTexture test = screenMats [0].mainTexture as MovieTexture;
+		MovieTexture movie = screenMats [0].mainTexture as MovieTexture;
 
-		if (test) {
-			test.loop = true;
-			test.Play ();
+		if (movie) {
+			movie.loop = true;
+			movie.Play ();
 		}
 	}
 
@@ -116,9 +116,9 @@ public class MQStateTelevision : MQUnseenStateBehaviour<TelevisionState> {
 					screenMats [0].mainTexture = channelTex [channelNo];
 					
 					// Stop video texture if it's not already stopped
-					MovieTexture test = screenMats [0].mainTexture as MovieTexture;
-					if (test) {
-						test.Stop ();
+					MovieTexture movie = screenMats [0].mainTexture as MovieTexture;
+					if (movie) {
+						movie.Stop ();
 					}
 					
 					changedChannel = true;
@@ -131,10 +131,10 @@ public class MQStateTelevision : MQUnseenStateBehaviour<TelevisionState> {
 					
 					screenMats [0].mainTexture = channelTex [channelNo];
 					
-					test = screenMats [0].mainTexture as MovieTexture;
-					if (test) {
-						test.loop = true;
-						test.Play ();
+					movie = screenMats [0].mainTexture as MovieTexture;
+					if (movie) {
+						movie.loop = true;
+						movie.Play ();
 					}
 				}
 			} else {
