@@ -1,18 +1,18 @@
 using UnityEngine;
 
 public class MQChangeChannel : MQInteractableBehaviour {
-	private MQStateTelevision _script;
+	private MQStateTelevision _television;
 	
 	protected override void Start () {
 		base.Start();
 
-		_script = gameObject.GetComponentInParent<MQStateTelevision> ();
+		_television = gameObject.GetComponentInParent<MQStateTelevision> ();
 	}
 	
 	private void Update () {
 	}
 	
 	protected override void OnInteract () {
-		_script.ChangeChannel();
+		_television.ChangeChannel();
 	}
 }
