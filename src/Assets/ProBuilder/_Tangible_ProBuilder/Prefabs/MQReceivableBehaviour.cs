@@ -509,19 +509,19 @@ public class MQReceivableBehaviour : MonoBehaviour
 
 	public void AddAcceptedObject(GameObject go)
 	{
-		List<GameObject> altEquationNameList;
+		List<GameObject> acceptableList;
 		if (_acceptableObjects == null)
 		{
-			altEquationNameList = new List<GameObject>();
+			acceptableList = new List<GameObject>();
 		}
 		else
 		{
-			altEquationNameList = _acceptableObjects.ToList();
+			acceptableList = _acceptableObjects.ToList();
 		}
 
-		altEquationNameList.Add(go);
+		acceptableList.Add(go);
 
-		_acceptableObjects = altEquationNameList.ToArray();
+		_acceptableObjects = acceptableList.ToArray();
 	}
 
 	public int ReceivableChildCount(GameObject receivable)
