@@ -607,7 +607,7 @@ public class MQPickupableBehaviour : TTStateMachineBehaviour<PickUpState> {
        
         if(  
             (
-            _returnOnDrop && ( (PickUpState)_pickUpStateWhenPickedUp == PickUpState.Placed )
+            _returnOnDrop && ( _pickUpStateWhenPickedUp == PickUpState.Placed )
             )
             ||
             (_autoDrop || !_isObjectHoldable ) 
