@@ -68,7 +68,7 @@ public class MQHeartBeat : TTStateMachineBehaviour<MQHeartBeat.BeatFrequency>, M
 
     protected override void OnStateChanged()
     {
-        if (activeState != 0)
+        if (activeState != BeatFrequency.Off)
         {
             _audioParamFrequency.setValue((float)activeState);
         }
