@@ -67,10 +67,10 @@ public class MQDayNightLight : MonoBehaviour
 		float minuteBasedOnSeconds = (float)time.Minute + ((float)time.Second/60f);
 		float hourBasedOnMinutes = (float)time.Hour + (minuteBasedOnSeconds/60f);
 
-		float timePercent = 15f * hourBasedOnMinutes;
+		float sunAngle = 15f * hourBasedOnMinutes;
 		
 		Quaternion targetRotation = Quaternion.identity;
-		targetRotation.eulerAngles = new Vector3(timePercent, 0f, 0f);
+		targetRotation.eulerAngles = new Vector3(sunAngle, 0f, 0f);
 		_sunHolder.localRotation = targetRotation;
 
 
