@@ -118,11 +118,11 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 	{
 		_nodesOnThisFloor.Clear();
 		
-		string playerFloor = zone.ToString();
-		string targetFloor = _target.ToString();
+		string playerZone = zone.ToString();
+		string targetZone = _target.ToString();
 		
-		string playerZone = playerFloor.Substring ( 0, 2 );
-		string targetZone = targetFloor.Substring ( 0, 2 );
+		string playerFloor = playerZone.Substring ( 0, 2 );
+		string targetFloor = targetZone.Substring ( 0, 2 );
 
 		MQExtensions.SetObjectVisibility ( _Lucy, false ); // Turn off Lucy temporarily to run the checking of her line of sight.
 		_targetNode = null; // The next check places her again, even at the node she is at.
@@ -131,7 +131,7 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 		{
 		    string objectFloor = _object.zone.ToString().Substring ( 0, 2 );
 			
-			if ( objectFloor == playerZone && _object.zone != target )
+			if ( objectFloor == playerFloor && _object.zone != target )
 			    _nodesOnThisFloor.Add ( _object.node );
 		}
 
@@ -139,7 +139,7 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 		{
 		    string objectFloor = _object.zone.ToString().Substring ( 0, 2 );
 			
-			if ( objectFloor == playerZone && objectFloor != targetZone )
+			if ( objectFloor == playerFloor && objectFloor != targetFloor )
 			    _nodesOnThisFloor.Add ( _object.node );
 		}
 			
@@ -147,7 +147,7 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 		{
 		    string objectFloor = _object.zone.ToString().Substring ( 0, 2 );
 			
-			if ( objectFloor != targetZone && _object.zone < target )
+			if ( objectFloor != targetFloor && _object.zone < target )
 			    _nodesOnThisFloor.Add ( _object.node );
 		}
 		
@@ -155,7 +155,7 @@ public class MQLucyPlayerGuideBehaviour : MonoBehaviour
 		{
 		    string objectFloor = _object.zone.ToString().Substring ( 0, 2 );
 			
-			if ( objectFloor != targetZone && _object.zone > target )
+			if ( objectFloor != targetFloor && _object.zone > target )
 			    _nodesOnThisFloor.Add ( _object.node );
 		}
 	}
