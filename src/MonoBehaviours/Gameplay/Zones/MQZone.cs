@@ -151,9 +151,8 @@ public class MQZone : TTStateMachineBehaviour<MQZoneManager.TimePeriod> {
 		if(obj == null) {
 			return null;
 		}
-		var subScene = obj.GetComponent<TTSubScene>();
-		_subScene = subScene;
-		return subScene;
+		_subScene = obj.GetComponent<TTSubScene>();
+		return _subScene;
 	}
 
 	private Bounds GetWorldBounds() {
